@@ -1,0 +1,243 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Lutas.GUI
+{
+    public class TextDrawer
+    {
+        private struct TextToDraw
+        {
+            public string text;
+            public int x;
+            public int y;
+            public Vector2 offset;
+            public Color color;
+        }
+
+        public static string[] TextToLines(string text)
+        {
+            return text.Split('\n');
+        }
+
+        public static string[] TextToWords(string text)
+        {
+            return text.Split(' ');
+        }
+
+        public static string ChopWords(SpriteFont font, Rectangle rect, string text)
+        {
+            string[] words = TextToWords(text);
+            string final = "";
+            string line = "";
+
+            float spaceSize = font.MeasureString(" ").X;
+
+            for (int i = 0; i < words.Length; ++i)
+            {
+                float curWordSize = font.MeasureString(line + words[i]).X;
+
+                if (curWordSize < rect.Width)
+                {
+                    line += words[i];
+
+                    if (i != words.Length - 1)
+                    {
+                        line += " ";
+                    }
+                }
+                else
+                {
+                    final += line + "\n";
+                    line = words[i];
+
+                    if (i != words.Length - 1)
+                    {
+                        line += " ";
+                    }
+                }
+            }
+
+            final += line;
+
+            return final;
+        }
+
+        public static void DrawShadowedText(SpriteBatch batch, SpriteFont font, string text, Rectangle dest,
+           TextHorizontalAlignment horizontal, TextVerticalAlignment vertical, Color color, Vector2 shadowOffset, Color shadowColor)
+        {
+            DrawText(batch, font, text, new Rectangle(dest.X + (int)shadowOffset.X, dest.Y + (int)shadowOffset.Y, dest.Width, dest.Height),
+                horizontal, vertical, shadowColor);
+
+            DrawText(batch, font, text, dest, horizontal, vertical, color);
+        }
+
+        public static void DrawText(SpriteBatch batch, SpriteFont font, string text, Rectangle dest, 
+            TextHorizontalAlignment horizontal, TextVerticalAlignment vertical, Color color)
+        {
+            if (text == "") return;
+            if (font == null) return;
+
+            string[] words = TextToLines(text);
+            TextToDraw[] textToDraw = new TextToDraw[words.Length];
+
+            // These two sections create an array of lines to draw and
+            // work out what their relative positions & offsets should be
+
+            if (horizontal == TextHorizontalAlignment.Left)
+            {
+                // Lines are left-aligned to the dest.X position
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    textToDraw[i].x = dest.X;
+                    textToDraw[i].y = dest.Y + i * font.LineSpacing;
+                    textToDraw[i].text = words[i];
+                    textToDraw[i].color = color;
+                    textToDraw[i].offset = font.MeasureString(words[i]) / 2.0f;
+                }
+            }
+            else if (horizontal == TextHorizontalAlignment.Center)
+            {
+                // Lines are centered using their middle offset
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].x = dest.X + dest.Width / 2 - (int)(size.X / 2.0f);
+                    textToDraw[i].y = dest.Y + i * font.LineSpacing;
+                    textToDraw[i].text = words[i];
+                    textToDraw[i].color = color;
+                    textToDraw[i].offset = size / 2.0f;
+                }
+            }
+            else if (horizontal == TextHorizontalAlignment.Right)
+            {
+                // Lines are right-aligned to the dest.Right position
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].x = dest.Right - (int)size.X;
+                    textToDraw[i].y = dest.Y + i * font.LineSpacing;
+                    textToDraw[i].text = words[i];
+                    textToDraw[i].color = color;
+                    textToDraw[i].offset = size / 2.0f;
+                }
+            }
+
+            // Adjust line position to fit vertical alignment rules
+
+            if (vertical == TextVerticalAlignment.Center)
+            {
+                // Text is vertically centered within dest
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].y = (dest.Y + dest.Height / 2) - (words.Length * font.LineSpacing / 2) + (i * font.LineSpacing);
+                    textToDraw[i].offset.Y = size.Y / 2; ;
+                }
+            }
+            else if (vertical == TextVerticalAlignment.Bottom)
+            {
+                // Text is bottom aligned to the dest.Bottom position
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].y = (dest.Bottom - (words.Length - i) * font.LineSpacing);
+                    textToDraw[i].offset.Y = size.Y / 2;
+                }
+            }
+
+            // Draw text to SpriteBatch
+            for (int i = 0; i < textToDraw.Length; ++i)
+            {
+                batch.DrawString(font, textToDraw[i].text, new Vector2(textToDraw[i].x, textToDraw[i].y), textToDraw[i].color);
+            }
+        }
+
+        public static void DrawScaledText(SpriteBatch batch, SpriteFont font, string text, Rectangle dest, 
+            TextHorizontalAlignment horizontal, TextVerticalAlignment vertical, Color color, float scale, bool drawFromOrigin)
+        {
+            if (text == "") return;
+            if (font == null) return;
+
+            string[] words = TextToLines(text);
+            TextToDraw[] textToDraw = new TextToDraw[words.Length];
+
+            // These two sections create an array of lines to draw and
+            // work out what their relative positions & offsets should be
+
+            if (horizontal == TextHorizontalAlignment.Left)
+            {
+                // Lines are left-aligned to the dest.X position
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    textToDraw[i].x = dest.X;
+                    textToDraw[i].y = dest.Y + i * font.LineSpacing;
+                    textToDraw[i].text = words[i];
+                    textToDraw[i].color = color;
+                    textToDraw[i].offset = font.MeasureString(words[i]) / 2.0f;
+                }
+            }
+            else if (horizontal == TextHorizontalAlignment.Center)
+            {
+                // Lines are centered using their middle offset
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].x = dest.X + dest.Width / 2 - (int)(size.X / 2.0f);
+                    textToDraw[i].y = dest.Y + i * font.LineSpacing;
+                    textToDraw[i].text = words[i];
+                    textToDraw[i].color = color;
+                    textToDraw[i].offset = size / 2.0f;
+                }
+            }
+            else if (horizontal == TextHorizontalAlignment.Right)
+            {
+                // Lines are right-aligned to the dest.Right position
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].x = dest.Right - (int)size.X;
+                    textToDraw[i].y = dest.Y + i * font.LineSpacing;
+                    textToDraw[i].text = words[i];
+                    textToDraw[i].color = color;
+                    textToDraw[i].offset = size / 2.0f;
+                }
+            }
+
+            // Adjust line position to fit vertical alignment rules
+
+            if (vertical == TextVerticalAlignment.Center)
+            {
+                // Text is vertically centered within dest
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].y = (dest.Y + dest.Height / 2) - (words.Length * font.LineSpacing / 2) + (i * font.LineSpacing);
+                    textToDraw[i].offset.Y = size.Y / 2;
+                }
+            }
+            else if (vertical == TextVerticalAlignment.Bottom)
+            {
+                // Text is bottom aligned to the dest.Bottom position
+                for (int i = 0; i < words.Length; ++i)
+                {
+                    Vector2 size = font.MeasureString(words[i]);
+                    textToDraw[i].y = (dest.Bottom - (words.Length - i) * font.LineSpacing);
+                    textToDraw[i].offset.Y = size.Y / 2;
+                }
+            }
+
+            // Draw text to SpriteBatch
+            for (int i = 0; i < textToDraw.Length; ++i)
+            {
+                if (!drawFromOrigin)
+                {
+                    textToDraw[i].offset = Vector2.Zero;
+                }
+
+                batch.DrawString(font, textToDraw[i].text, new Vector2(textToDraw[i].x, textToDraw[i].y) + textToDraw[i].offset,
+                     textToDraw[i].color, 0.0f, textToDraw[i].offset, scale, SpriteEffects.None, 1);
+            }
+        }
+    }
+}

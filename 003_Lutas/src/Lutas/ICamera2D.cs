@@ -1,0 +1,8 @@
+namespace Lutas
+{
+    public interface ICamera2D
+    {
+        int GetX();
+        int GetY();
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using Microsoft.Xna.Framework;
+
+namespace Lutas
+{
+    public static class XNAExtensions
+    {
+        public static Color RandomColour(this Random rnd)
+        {
+            return new Color(rnd.Next(0, 255), rnd.Next(0, 255), rnd.Next(0, 255));
+        }
+    }
+}

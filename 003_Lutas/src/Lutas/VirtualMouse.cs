@@ -54,8 +54,11 @@ namespace Lutas
         {
             PreviousFrame = CurrentFrame;
 
-            CurrentFrame.LeftMouseDown = false;
-            CurrentFrame.RightMouseDown = false;
+            MouseState state = Mouse.GetState();
+            CurrentFrame.LeftMouseDown = state.LeftButton == ButtonState.Pressed;
+            CurrentFrame.RightMouseDown = state.RightButton == ButtonState.Pressed;
+            CurrentFrame.X = state.X;
+            CurrentFrame.Y = state.Y;
 
             base.Update(gameTime);
         }

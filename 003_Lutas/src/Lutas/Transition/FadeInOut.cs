@@ -155,16 +155,16 @@ namespace Lutas.Transition
                 spriteBatch.Draw(background, overlayRect, Color.White);
             }
 
-            spriteBatch.Draw(overlay, overlayRect, new Color(255, 255, 255, alpha));
+            spriteBatch.Draw(overlay, overlayRect, new Color(255, 255, 255, (int)alpha));
 
             if (controls != null)
             {
-                spriteBatch.Draw(controls, controlsCentralLocation, new Color(255, 255, 255, alpha));
+                spriteBatch.Draw(controls, controlsCentralLocation, new Color(255, 255, 255, (int)alpha));
             }
 
             if (font != null && state == State.FadeDown)
             {
-                spriteBatch.DrawString(font, "Loading...", new Vector2(800, 530), new Color(255, 255, 255, alpha));
+                spriteBatch.DrawString(font, "Loading...", new Vector2(800, 530), new Color(255, 255, 255, (int)alpha));
             }
 
 

@@ -9,11 +9,12 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
-using TextDrawer;
+using Lutas;
+using Lutas.GUI;
 
 namespace PenaltyShootout
 {
-    public class MainMenu : DrawableGameComponent
+    public class MainMenu : Screen
     {
         struct Button
         {
@@ -21,7 +22,8 @@ namespace PenaltyShootout
             public string name;
         }
 
-        SpriteBatch spriteBatch;
+        Game Game;
+        GameTime gameTime;
 
         ContentManager content;
 
@@ -87,8 +89,9 @@ namespace PenaltyShootout
         double displayTimer = 0;
 
         public MainMenu(Game game, Camera camera, Ball ball, SpriteFont mainFont)
-            : base(game)
+            : base("MainMenu")
         {
+            this.Game = game;
             this.cam = camera;
             this.ball = ball;
             this.font = mainFont;
@@ -129,7 +132,12 @@ namespace PenaltyShootout
             }
         }
 
-        public override void Initialize()
+        public override bool AcceptDefaultBackButton
+        {
+            get { return false; }
+        }
+
+        public override void OnResume()
         {
             buttons[0] = new Button() { name = "Exhibition" };
             buttons[1] = new Button() { name = "Training" };
@@ -143,9 +151,6 @@ namespace PenaltyShootout
             }
 
             state = State.Begin;
-
-            this.Game.Components.Add(AvatarP1 = new Avatar(Game, cam, -1, ball));
-            this.Game.Components.Add(AvatarP2 = new Avatar(Game, cam, -1, ball));
 
             buttonPlay = new Button() { name = "Play Game", rect = new Rectangle(640 - 150, 250, 300, 100) };
             Game.Components.Add(pulseButton = new PulseButton(Game, PulseButton.Button.A,
@@ -164,16 +169,17 @@ namespace PenaltyShootout
                     PulseButton.StandardActions, new Vector2(280, 550)));
             }
 
-            base.Initialize();
+            base.OnResume();
             isReady = true;
         }
 
-        protected override void LoadContent()
+        public override void LoadContent(ContentManager contentManager)
         {
             content = new ContentManager(Game.Content.ServiceProvider, Game.Content.RootDirectory);
-            spriteBatch = new SpriteBatch(Game.GraphicsDevice);
             texButton = content.Load<Texture2D>(@"Menu\button");
-            base.LoadContent();
+            this.Game.Components.Add(AvatarP1 = new Avatar(Game, cam, -1, ball, true));
+            this.Game.Components.Add(AvatarP2 = new Avatar(Game, cam, -1, ball, false));
+            base.LoadContent(contentManager);
         }
 
         private int CheckPlayer2Start()
@@ -284,6 +290,7 @@ namespace PenaltyShootout
 
         public override void Update(GameTime gameTime)
         {
+            this.gameTime = gameTime;
             switch (state)
             {
                 case State.Begin:
@@ -374,7 +381,7 @@ namespace PenaltyShootout
                             {
                                 if (!this.Game.Components.Contains(msgbox))
                                 {
-                                    this.Game.Components.Add(msgbox = new GameMessageBox(Game,
+                                    this.Game.Components.Add(msgbox = new GameMessageBox(Game, GameMessageBox.MessageBoxTitle.Multiplayer, Game1.Input[controllerId],
                                         "Multiplayer only available in full game. Purchase now for 80 Microsoft points?", true, true));                                    
                                 }
                             }
@@ -439,6 +446,8 @@ namespace PenaltyShootout
 
                                 SoundManager.instance.PlaySound("menuselect");
                                 state = State.Finished;
+                                Manager.AddData("Match", new Tournament.Match(content, p1Name, p2Name));
+                                Manager.MoveTo("SelectPlayers");
                             }
                         }
                     }
@@ -448,24 +457,22 @@ namespace PenaltyShootout
             base.Update(gameTime);
         }
 
-        public override void Draw(GameTime gameTime)
+        public override void Draw(SpriteBatch spriteBatch)
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-
             switch (state)
             {
                 case State.Begin:
                     {
                         spriteBatch.Draw(texButton, buttonPlay.rect, new Color(255, 255, 255, 127));
-                        TextDrawer.TextDrawer.DrawText(spriteBatch, font, buttonPlay.name, buttonPlay.rect, TextHorizontalAlignment.Center, TextVerticalAlignment.Center, new Color(47, 47, 47));
+                        TextDrawer.DrawText(spriteBatch, font, buttonPlay.name, buttonPlay.rect, TextHorizontalAlignment.Center, TextVerticalAlignment.Center, new Color(47, 47, 47));
 
                         spriteBatch.Draw(texButton, buttonExit.rect, new Color(255, 255, 255, 127));
-                        TextDrawer.TextDrawer.DrawText(spriteBatch, font, buttonExit.name, buttonExit.rect, TextHorizontalAlignment.Center, TextVerticalAlignment.Center, new Color(47, 47, 47));
+                        TextDrawer.DrawText(spriteBatch, font, buttonExit.name, buttonExit.rect, TextHorizontalAlignment.Center, TextVerticalAlignment.Center, new Color(47, 47, 47));
 
                         if (Guide.IsTrialMode)
                         {
                             spriteBatch.Draw(texButton, buttonBuy.rect, new Color(255, 255, 255, 127));
-                            TextDrawer.TextDrawer.DrawText(spriteBatch, font, buttonBuy.name, buttonBuy.rect, TextHorizontalAlignment.Center, TextVerticalAlignment.Center, new Color(47, 47, 47));
+                            TextDrawer.DrawText(spriteBatch, font, buttonBuy.name, buttonBuy.rect, TextHorizontalAlignment.Center, TextVerticalAlignment.Center, new Color(47, 47, 47));
                         }
                         break;
                     }
@@ -475,19 +482,19 @@ namespace PenaltyShootout
                         AvatarP2.DrawAvatar(cam.View);
 
                         spriteBatch.Draw(texButton, new Rectangle(-20, 465, 600, 70), new Color(255, 255, 255, ButtonsLeft));
-                        TextDrawer.TextDrawer.DrawText(spriteBatch, font, p1Name, new Rectangle(0, 475, 560, 50), 
+                        TextDrawer.DrawText(spriteBatch, font, p1Name, new Rectangle(0, 475, 560, 50), 
                             TextHorizontalAlignment.Right, TextVerticalAlignment.Center, Color.Navy);
 
-                        TextDrawer.TextDrawer.DrawText(spriteBatch, font, "vs", new Rectangle(600, 475, 80, 50),
+                        TextDrawer.DrawText(spriteBatch, font, "vs", new Rectangle(600, 475, 80, 50),
                             TextHorizontalAlignment.Center, TextVerticalAlignment.Center, Color.Navy);
 
                         spriteBatch.Draw(texButton, new Rectangle(700, 465, 600, 70), new Color(255, 255, 255, ButtonsLeft));
-                        TextDrawer.TextDrawer.DrawText(spriteBatch, font, p2Name, new Rectangle(720, 475, 560, 50), 
+                        TextDrawer.DrawText(spriteBatch, font, p2Name, new Rectangle(720, 475, 560, 50), 
                             TextHorizontalAlignment.Left, TextVerticalAlignment.Center, Color.Navy);
 
                         if (AvatarP2.PlayerID == -1)
                         {
-                            TextDrawer.TextDrawer.DrawScaledText(spriteBatch, font, "{ New Avatar }", new Rectangle(820, 250, 560, 50),
+                            TextDrawer.DrawScaledText(spriteBatch, font, "{ New Avatar }", new Rectangle(820, 250, 560, 50),
                             TextHorizontalAlignment.Left, TextVerticalAlignment.Top, Color.MintCream, 0.6f, true);
 
                             displayTimer -= gameTime.ElapsedGameTime.TotalSeconds;
@@ -502,36 +509,31 @@ namespace PenaltyShootout
 
                             if (show)
                             {
-                                TextDrawer.TextDrawer.DrawScaledText(spriteBatch, font, "{ P2 - Press START! }", new Rectangle(575, 375, 600, 70),
+                                TextDrawer.DrawScaledText(spriteBatch, font, "{ P2 - Press START! }", new Rectangle(575, 375, 600, 70),
                                     TextHorizontalAlignment.Left, TextVerticalAlignment.Top, Color.MintCream, 0.6f, true);
                             }
                         }
 
-                        TextDrawer.TextDrawer.DrawScaledText(spriteBatch, font, "---- Press P1 START to begin match ----", new Rectangle(0, 525, 1280, 50),
+                        TextDrawer.DrawScaledText(spriteBatch, font, "---- Press P1 START to begin match ----", new Rectangle(0, 525, 1280, 50),
                             TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Color.Black, 0.6f, true);
 
                         if (!p1SignedIn && AvatarP1.PlayerID != -1)
                         {
-                            TextDrawer.TextDrawer.DrawScaledText(spriteBatch, font, "{ Sign In }", new Rectangle(200, 250, 560, 50),
+                            TextDrawer.DrawScaledText(spriteBatch, font, "{ Sign In }", new Rectangle(200, 250, 560, 50),
                             TextHorizontalAlignment.Left, TextVerticalAlignment.Top, Color.MintCream, 0.6f, true);
                         }
 
                         if (!p2SignedIn && AvatarP2.PlayerID != -1)
                         {
-                            TextDrawer.TextDrawer.DrawScaledText(spriteBatch, font, "{ Sign In }", new Rectangle(860, 250, 560, 50),
+                            TextDrawer.DrawScaledText(spriteBatch, font, "{ Sign In }", new Rectangle(860, 250, 560, 50),
                             TextHorizontalAlignment.Left, TextVerticalAlignment.Top, Color.MintCream, 0.6f, true);
                         }
 
                         break;
                     }
             }
-            spriteBatch.End();
 
-            GraphicsDevice.RenderState.DepthBufferEnable = true;
-            GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            GraphicsDevice.RenderState.AlphaTestEnable = false;
-
-            base.Draw(gameTime);
+            base.Draw(spriteBatch);
         }
 
 

@@ -1,5 +1,6 @@
 using Lutas.GUI;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
 using System.Linq;
@@ -24,12 +25,17 @@ namespace Lutas
             return rect.Contains(new Point((int)vec.X, (int)vec.Y));
         }
 
+        public static bool Contains(this SpriteFont font, string text)
+        {
+            return text.All(c => font.Characters.Contains(c));
+        }
+
         public static bool IsButtonDown(this GamePadState gamePadState, Buttons button, float perTolerance)
         {
 			
 			Buttons secondaryButtons = button & (Buttons.DPadUp | Buttons.DPadDown | Buttons.DPadLeft | Buttons.DPadRight | Buttons.Start | Buttons.Back | Buttons.LeftStick | Buttons.RightStick | Buttons.LeftShoulder | Buttons.RightShoulder | Buttons.BigButton | Buttons.A | Buttons.B | Buttons.X | Buttons.Y);
 
-			bool returnVal = gamePadState.IsButtonDown(secondaryButtons);
+			bool returnVal = secondaryButtons == 0 || gamePadState.IsButtonDown(secondaryButtons);
 			int countAll = 0;
 			int countCorrect = 0;
 

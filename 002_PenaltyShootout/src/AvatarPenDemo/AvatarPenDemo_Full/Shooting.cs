@@ -104,9 +104,9 @@ namespace PenaltyShootout
 
         private bool ButtonPressed()
         {
-            return (CurrentInput.ButtonPressed(Lutas.SimpleInput.KeyAction.Jump) ||
-                CurrentInput.ButtonPressed(Lutas.SimpleInput.KeyAction.RightShoulder) ||
-                CurrentInput.ButtonPressed(Lutas.SimpleInput.KeyAction.LeftTrigger));
+            return (CurrentInput.ButtonPressed(Lutas.SimpleInput.KeyAction.A) ||
+                CurrentInput.ButtonPressed(Lutas.SimpleInput.KeyAction.Next) ||
+                CurrentInput.ButtonPressed(Lutas.SimpleInput.KeyAction.Previous));
         }
 
         public override void Update(GameTime gameTime)

@@ -226,7 +226,7 @@ namespace PenaltyShootout
             // ball animation
             ballRotation = MathHelper.WrapAngle(ballRotation + 0.001f * timeMillis);
             // move down
-            if (input.ButtonPressed(SimpleInput.KeyAction.DOWN))
+            if (input.ButtonPressed(SimpleInput.KeyAction.Down))
             {
                 selectedItem++;
                 int numAdjust = 1;
@@ -240,7 +240,7 @@ namespace PenaltyShootout
                     SoundManager.instance.PlaySound("MenuSwoosh");
                 }
             }
-            if (input.ButtonPressed(SimpleInput.KeyAction.UP))
+            if (input.ButtonPressed(SimpleInput.KeyAction.Up))
             {
                 selectedItem--;
                 if (selectedItem < 0)
@@ -253,7 +253,7 @@ namespace PenaltyShootout
                 }
             }
             int lastPlayer;
-            if (input.ButtonPressed(SimpleInput.KeyAction.Select, out lastPlayer))
+            if (input.ButtonPressed(SimpleInput.KeyAction.Continue, out lastPlayer))
             {
                 SoundManager.instance.PlaySound("MenuConfirm");
                 switch (selectedItem)

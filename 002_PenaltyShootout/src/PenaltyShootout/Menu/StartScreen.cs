@@ -138,7 +138,7 @@ namespace PenaltyShootout.Menu
                     UpdateTitleEntrance(gameTime);
                     break;
                 case State.PressStart:
-                    if (DefaultInput.ButtonPressed(SimpleInput.KeyAction.Select))
+                    if (DefaultInput.ButtonPressed(SimpleInput.KeyAction.Continue))
                     {
                         game.Components.Remove(pressStartButton);
                         Manager.MoveTo("MainMenu");

@@ -72,7 +72,7 @@ namespace PenaltyShootout
                 }
             }
 
-            ib = new IndexBuffer(Game.GraphicsDevice, typeof(ushort),
+            ib = new IndexBuffer(Game.GraphicsDevice, IndexElementSize.SixteenBits,
                 indices.Length, BufferUsage.WriteOnly);
             ib.SetData(indices);
 

@@ -15,11 +15,9 @@ using JigLibX.Math;
 using JigLibX.Geometry;
 using JigLibX.Physics;
 using Lutas;
-using AvatarFriends;
 using JigLibX.Collision;
 using Lutas.Transition;
 using Tournament;
-using Tournament.Screens;
 using PenaltyShootout.Menu;
 #endregion
 
@@ -481,7 +479,7 @@ namespace PenaltyShootout
                 case State.WaitForButtonPress:
                     for (int i = 0; i < 4; i++)
                     {
-                        if (Game1.Input[i].ButtonPressed(SimpleInput.KeyAction.Confirm))
+                        if (Game1.Input[i].ButtonPressed(SimpleInput.KeyAction.Continue))
                         {
                             SoundManager.instance.PlaySound("MenuConfirm");
                             Game.Components.Remove(button);
@@ -517,6 +515,7 @@ namespace PenaltyShootout
             (Game as Game1).CrowdJump = true;
             SoundManager.instance.PlaySound("crowd_cheering_after_goal_scored");
             billboard.PlayAnimation(Billboard.Animation.Goal);
+            Game.Components.Add(new ShowText(Game, textGoal));
         }
 
         private void MissedShot()

@@ -94,7 +94,7 @@ namespace Lutas.GUI
                     curAction = loopLocation;
                 }
 
-                prevActionTimeLeft = curActionTimeLeft;
+                prevActionTimeLeft = actions[curAction].time;
                 curActionTimeLeft = actions[curAction].time - milliseconds;
             }
             

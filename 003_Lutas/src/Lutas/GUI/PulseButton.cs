@@ -7,7 +7,7 @@ namespace Lutas.GUI
 	public class PulseButton : DrawableGameComponent
 	{
 
-		public enum Button { A, B, X, SmallA, SmallB, Start }
+		public enum Button { A, B, X, Y, SmallA, SmallB, Start }
 		public enum Actions { PulseUp, PulseDown, WaitShort, WaitLong, Loop }
 
 		const double WaitShort = 200;
@@ -65,6 +65,9 @@ namespace Lutas.GUI
 					break;
 				case Button.X:
 					texButton = content.Load<Texture2D>("XboxController\\ButtonX");
+					break;
+				case Button.Y:
+					texButton = content.Load<Texture2D>("XboxController\\ButtonY");
 					break;
 				case Button.SmallA:
 					texButton = content.Load<Texture2D>("XboxController\\SmallButtonA");

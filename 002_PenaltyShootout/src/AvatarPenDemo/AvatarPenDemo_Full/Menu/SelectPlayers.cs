@@ -193,9 +193,9 @@ namespace PenaltyShootout.Menu
 
             // Set up pulsing for controller icon
             pulse = new Pulse(1.0f);
-            pulse.AddAction(Pulse.ActionType.Linear, 200.0f, 1.0f);
-            pulse.AddAction(Pulse.ActionType.Linear, 200.0f, 1.1f);
-            pulse.AddAction(Pulse.ActionType.Repeat, 1.0f, 1.0f);
+            pulse.AddAction(Pulse.ActionType.SmoothStep, 200.0f, 1.0f);
+            pulse.AddAction(Pulse.ActionType.SmoothStep, 200.0f, 1.1f);
+            pulse.AddAction(Pulse.ActionType.Loop, 1.0f, 1.0f);
 
             base.OnResume();
         }
@@ -248,7 +248,7 @@ namespace PenaltyShootout.Menu
                 switch(controllers[i].assignment)
                 {
                     case TeamAssignment.Unassigned:
-                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.Settings) &&
+                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.Left) &&
                             match.Home.PlayerControlled && match.Home.AssignedController == -1)
                         {
                             match.Home.AssignedController = i;
@@ -258,7 +258,7 @@ namespace PenaltyShootout.Menu
                             SoundManager.instance.PlaySound("MenuSwoosh");
                         }
 
-                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.NextWeapon) &&
+                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.Right) &&
                             match.Away.PlayerControlled && match.Away.AssignedController == -1)
                         {
                             match.Away.AssignedController = i;
@@ -269,7 +269,7 @@ namespace PenaltyShootout.Menu
                         }
                         break;
                     case TeamAssignment.Home:
-                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.NextWeapon))
+                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.Right))
                         {
                             match.Home.AssignedController = -1;
                             controllers[i].dest =
@@ -281,7 +281,7 @@ namespace PenaltyShootout.Menu
                         }
                         break;
                     case TeamAssignment.Away:
-                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.Settings))
+                        if (Game1.Input[i].ButtonPressed(Lutas.SimpleInput.KeyAction.Left))
                         {
                             match.Away.AssignedController = -1;
                             controllers[i].dest =
@@ -298,7 +298,7 @@ namespace PenaltyShootout.Menu
             }
 
             // Confirm details
-            if (ValidToContinue() && DefaultInput.ButtonPressed(Lutas.SimpleInput.KeyAction.Jump))
+            if (ValidToContinue() && DefaultInput.ButtonPressed(Lutas.SimpleInput.KeyAction.A))
             {
                 SoundManager.instance.PlaySound("MenuConfirm");
 
@@ -338,7 +338,7 @@ namespace PenaltyShootout.Menu
             {
                 TextDrawer.DrawShadowedText(spriteBatch, font,
                     i == 0 ? match.Home.Name : match.Away.Name, teamPanelLocation[i],
-                    TextHorizontalAlignment.Center, TextVerticalAlignment.Middle,
+                    TextHorizontalAlignment.Center, TextVerticalAlignment.Center,
                     Color.White, Game1.TextShadowDistance, Game1.TextShadowColour);
             }
 

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Lutas.InputManager;
+using Lutas;
 
 namespace PenaltyShootout
 {

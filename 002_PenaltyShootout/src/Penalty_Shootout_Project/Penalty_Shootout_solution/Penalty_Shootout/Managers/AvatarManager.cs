@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Lutas.TiledMap;
-using Lutas.Collision;
 using Microsoft.Xna.Framework.Storage;
 using CustomAvatarAnimation;
 

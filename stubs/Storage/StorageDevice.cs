@@ -1,5 +1,5 @@
 // Stands in for XNA 4.0's Microsoft.Xna.Framework.Storage (the Xbox storage device), which MonoGame 3.8 dropped.
-// The device is a plain folder, "Storage" under the working directory, with one sub-folder per container;
+// The device is a plain folder, "Storage" beside the program, with one sub-folder per container;
 // the selector and container calls complete at once.
 using System;
 using System.IO;
@@ -9,7 +9,7 @@ namespace Microsoft.Xna.Framework.Storage
 {
     public class StorageDevice
     {
-        readonly string folder = Path.Combine(Directory.GetCurrentDirectory(), "Storage");
+        readonly string folder = Path.Combine(AppContext.BaseDirectory, "Storage");
 
         private StorageDevice()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Lutas;
@@ -22,6 +23,7 @@ namespace Tests
             public override void Update(GameTime gameTime) { }
         }
 
+        static readonly List<Game1> kept = new List<Game1>();
         static readonly MethodInfo update = typeof(Game1).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
         static readonly Vector2 OnTarget = new Vector2(-0.5f, 0.5f);
         static readonly Vector2 Wide = new Vector2(1, 0);
@@ -33,12 +35,14 @@ namespace Tests
             Guide.IsTrialMode = true;
             game = new Game1();
             game.RunOneFrame();
+            kept.Add(game);
             new TestInput(game);
             for (int i = 0; i < InputManager.NumControllers; i++)
                 Pad(i, Vector2.Zero);
         }
 
-        // The game is not disposed: disposing a Game shuts MonoGame's sound system down for the whole process.
+        // The game is kept and not disposed: disposing a Game shuts MonoGame's sound system down for the whole process,
+        // and a collected Game's window is destroyed by its finalizer on another thread, which breaks the X connection.
         public void Dispose()
         {
             Guide.IsTrialMode = true;

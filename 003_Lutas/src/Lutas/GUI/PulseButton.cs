@@ -51,7 +51,7 @@ namespace Lutas.GUI
 		public override void Initialize()
 		{
 
-			if (content == null) content = new ContentManager(Game.Content.ServiceProvider, Game.Content.RootDirectory);
+			if (content == null || content.ServiceProvider != Game.Services) content = new ContentManager(Game.Content.ServiceProvider, Game.Content.RootDirectory);
 
 			spriteBatch = new SpriteBatch(Game.GraphicsDevice);
 

@@ -243,7 +243,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Match_Pause_StopsTheMatchUntilTheMenuCloses()
+        public void Match_Pause_OpensTheMenuAndHidesTheMatchUntilItCloses()
         {
             ToMatch();
             Press(Buttons.Start);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
 using Microsoft.Xna.Framework.Content.Pipeline.Processors;
 using MonoGame.Framework.Content.Pipeline.Builder;
@@ -25,15 +26,17 @@ public class VertexProcessorTests
     }
 
     [Fact]
-    public void Process_TagsEachMeshsVerticesByItsAbsoluteTransform()
+    public void ProcessorFoundByName_TagsEachMeshsVerticesByItsAbsoluteTransform()
     {
         NodeContent root = new NodeContent { Name = "Root", Transform = Matrix.CreateTranslation(0, 0, 5) };
         root.Children.Add(Quad("Moved", Matrix.CreateTranslation(10, 0, 0)));
         root.Children.Add(Quad("Scaled", Matrix.CreateScale(2)));
         string dir = Path.GetTempPath();
         PipelineManager manager = new PipelineManager(dir, dir, dir);
+        manager.AddAssembly(Path.Combine(System.AppContext.BaseDirectory, "VertexProcessor.dll"));
+        IContentProcessor processor = manager.CreateProcessor("VertexProcessor", new OpaqueDataDictionary());
 
-        ModelContent model = new VertexProcessor.VertexProcessor().Process(root, new PipelineProcessorContext(manager, new PipelineBuildEvent()));
+        ModelContent model = (ModelContent)processor.Process(root, new PipelineProcessorContext(manager, new PipelineBuildEvent()));
 
         Dictionary<string, object> tag = (Dictionary<string, object>)model.Tag;
         Assert.Equal(new[]

@@ -8,6 +8,8 @@ using Microsoft.Xna.Framework.Content.Pipeline.Processors;
 using MonoGame.Framework.Content.Pipeline.Builder;
 
 // Does the content builder's (mgcb's) part for VertexProcessor: its model importers can't load here (see README).
+// Like mgcb's /reference and /processor, the plug-in's assembly is given to a PipelineManager and the processor is
+// created by its name.
 class Program
 {
     static MeshContent Triangle(string name, Matrix transform)
@@ -32,10 +34,12 @@ class Program
 
         string dir = Path.GetTempPath();
         PipelineManager manager = new PipelineManager(dir, dir, dir);
+        manager.AddAssembly(Path.Combine(AppContext.BaseDirectory, "VertexProcessor.dll"));
+        IContentProcessor processor = manager.CreateProcessor("VertexProcessor", new OpaqueDataDictionary());
         PipelineBuildEvent buildEvent = new PipelineBuildEvent();
         ContentProcessorContext context = new PipelineProcessorContext(manager, buildEvent);
 
-        ModelContent model = new VertexProcessor.VertexProcessor().Process(root, context);
+        ModelContent model = (ModelContent)processor.Process(root, context);
         Dictionary<string, object> tag = (Dictionary<string, object>)model.Tag;
         foreach (Vector3 v in (Vector3[])tag["Vertices"])
             Console.WriteLine(v);

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Compiler;
 
 namespace VertexProcessor
 {
+    [ContentProcessor(DisplayName = "VertexProcessor")]
     public class VertexProcessor : ModelProcessor
     {
         public override ModelContent Process(NodeContent input, ContentProcessorContext context)

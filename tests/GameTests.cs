@@ -235,9 +235,17 @@ namespace Tests
             for (int shot = 0; shot < 3; shot++)
                 Kick(0, OnTarget);
             StepUntil(() => game.Components.OfType<GameMessageBox>().Any());
+            bool exiting = false;
+            game.Exiting += (sender, args) => exiting = true;
 
-            Press(Buttons.B);
-            Step();
+            // Declined as a person does: B held for a few frames
+            Pad(0, Vector2.Zero, Buttons.B);
+            Step(5);
+            Pad(0, Vector2.Zero);
+            Step(2);
+            game.RunOneFrame();
+
+            Assert.False(exiting);
             Assert.Null(Match);
             Assert.Equal("MainMenu", Gui.Current.Name);
         }

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Lutas;
 using Lutas.GUI;
 
@@ -7,7 +8,7 @@ namespace PenaltyShootout
 {
     /// <summary>
     /// A message box over the game. Where it asks, A accepts (opens the marketplace) and B closes it;
-    /// it removes itself from the game's components when done.
+    /// it removes itself from the game's components when the button that answered it is released.
     /// </summary>
     public class GameMessageBox : DrawableGameComponent
     {
@@ -20,6 +21,8 @@ namespace PenaltyShootout
         string text;
         bool acceptButton;
         bool backButton;
+        Buttons answer;
+        int answeredBy = -1;
 
         SpriteBatch spriteBatch;
         SpriteFont font;
@@ -59,18 +62,26 @@ namespace PenaltyShootout
         public override void Update(GameTime gameTime)
         {
             int player;
-            if (input != null)
+            if (answeredBy != -1)
+            {
+                // As a system message box, it keeps the input until the button that answered it is released
+                if (InputManager.Input.GP[answeredBy].IsButtonUp(answer))
+                    FinishDisplaying();
+            }
+            else if (input != null)
             {
                 if (acceptButton && input.ButtonPressed(SimpleInput.KeyAction.A, out player))
                 {
                     SoundManager.instance.PlaySound("MenuConfirm");
-                    FinishDisplaying();
+                    answer = Buttons.A;
+                    answeredBy = player;
                     Helpers.ShowBuyMenu(Game, (PlayerIndex)player, input);
                 }
-                else if (backButton && input.ButtonPressed(SimpleInput.KeyAction.B))
+                else if (backButton && input.ButtonPressed(SimpleInput.KeyAction.B, out player))
                 {
                     SoundManager.instance.PlaySound("menuselect");
-                    FinishDisplaying();
+                    answer = Buttons.B;
+                    answeredBy = player;
                 }
             }
 

@@ -76,5 +76,8 @@ namespace Microsoft.Xna.Framework.GamerServices
     public enum GamerPresenceMode
     {
         PlayingBallGame,
+        AtMenu,
+        ConfiguringSettings,
+        WatchingCredits,
     }
 }

@@ -9,10 +9,11 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using Fireworks;
-using TextDrawer;
-using Transition;
+using Lutas;
+using Lutas.GUI;
+using Lutas.Transition;
 
-namespace PenaltyShootout
+namespace PenaltyShootout.Screens
 {
     public class Menu : DrawableGameComponent
     {
@@ -136,9 +137,9 @@ namespace PenaltyShootout
 
             Texture2D texParticle = content.Load<Texture2D>("boulderParticle");
 
-            Game.Components.Add(particles = new Particles(Game, camera, texParticle, 0.5f, 1.0f));
-            Game.Components.Add(particleLB = new Particles(Game, camera, texLB, 0.5f, 0.5f));
-            Game.Components.Add(particleRB = new Particles(Game, camera, texRB, 0.5f, 0.5f));
+            Game.Components.Add(particles = new Particles(Game, camera, texParticle, 0.5f, 1.0f, 500));
+            Game.Components.Add(particleLB = new Particles(Game, camera, texLB, 0.5f, 0.5f, 500));
+            Game.Components.Add(particleRB = new Particles(Game, camera, texRB, 0.5f, 0.5f, 500));
 
             pressAColour = Color.WhiteSmoke;
             pressAColour.A = 0;
@@ -382,7 +383,7 @@ namespace PenaltyShootout
         {
             RemoveAllMenus();
 
-            Game.Components.Add(mainMenu = new PauseMenu(Game, spriteBatch, null, menuFont, PauseMenu.DefaultMenuFromStrings(menuStrings), new Vector2(440, 120), 120, -1, true, new Vector2(800, 620)));
+            Game.Components.Add(mainMenu = new PauseMenu(Game, spriteBatch, null, menuFont, PauseMenu.DefaultMenuFromStrings(menuStrings), new Vector2(440, 120), Game1.Input[Game1.PrimaryController], 120, -1, true, new Vector2(800, 620)));
 
             Helpers.SetPresenceMode(GamerPresenceMode.AtMenu);
         }
@@ -398,7 +399,7 @@ namespace PenaltyShootout
             menuOptions[2] = new PauseMenu.MenuOption("CREDITS");
             menuOptions[3] = new PauseMenu.MenuOption("OK");
 
-            Game.Components.Add(optionsMenu = new PauseMenu(Game, spriteBatch, null, menuFont, menuOptions, new Vector2(440, 120), 80, 4, true, new Vector2(800, 620)));
+            Game.Components.Add(optionsMenu = new PauseMenu(Game, spriteBatch, null, menuFont, menuOptions, new Vector2(440, 120), Game1.Input[Game1.PrimaryController], 80, 4, true, new Vector2(800, 620)));
 
             Helpers.SetPresenceMode(GamerPresenceMode.ConfiguringSettings);
         }
@@ -503,7 +504,7 @@ namespace PenaltyShootout
 
         public override void Draw(GameTime gameTime)
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             spriteBatch.Draw(texLogo, new Vector2(logoPos.X + 270f, logoPos.Y + 57f + angle), null, Color.White, angle, new Vector2(270f, 57f), 1.0f + Math.Abs(angle), SpriteEffects.None, 1.0f);
 
@@ -544,7 +545,7 @@ namespace PenaltyShootout
 
                         spriteBatch.Draw(texLevelThumb, new Vector2(715.0f, 340.0f), Color.White);
                         spriteBatch.Draw(texLevelSelect, new Vector2(690.0f, 320.0f), Color.White);
-                        TextDrawer.TextDrawer.DrawText(spriteBatch, levelSelectFont, levelString, new Rectangle(690, 260, 540, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Color.WhiteSmoke);
+                        TextDrawer.DrawText(spriteBatch, levelSelectFont, levelString, new Rectangle(690, 260, 540, 40), TextHorizontalAlignment.Center, TextVerticalAlignment.Top, Color.WhiteSmoke);
                         
                     }
                     break;

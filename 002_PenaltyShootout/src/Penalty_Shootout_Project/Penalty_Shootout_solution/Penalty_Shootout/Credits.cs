@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Lutas.InputManager;
+using Lutas;
 using Lutas.GUI;
 using Lutas.Transition;
 using Fireworks;
@@ -198,9 +198,9 @@ namespace PenaltyShootout
             for (int i = 0; i < 4; i++ )
             {
                 PlayerIndex p = (PlayerIndex)i;
-                if (Input.GP[(PlayerIndex)i].IsConnected)
+                if (InputManager.Input.GP[i].IsConnected)
                 {
-                    if (Input.GP[(PlayerIndex)i].Buttons.B == ButtonState.Pressed || Input.GP[p].Buttons.Back == ButtonState.Pressed)
+                    if (InputManager.Input.GP[i].Buttons.B == ButtonState.Pressed || InputManager.Input.GP[(int)p].Buttons.Back == ButtonState.Pressed)
                     {
                         Game.Components.Add(new FadeInOut(Game, true));
                         state = State.Finished;

@@ -1,0 +1,37 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace PenaltyShootout
+{
+    /// <summary>
+    /// A background texture that scrolls sideways over itself, wrapping round at its width.
+    /// </summary>
+    public class ScrollingBackground : GameComponent
+    {
+        /// <summary>
+        /// pixels scrolled a second.
+        /// </summary>
+        private const float scrollSpeed = 40f;
+
+        private Texture2D texture;
+        private float offset;
+
+        public ScrollingBackground(Game game, Texture2D texture)
+            : base(game)
+        {
+            this.texture = texture;
+        }
+
+        public override void Initialize()
+        {
+            offset = 0f;
+            base.Initialize();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            offset = (offset + scrollSpeed * (float)gameTime.ElapsedGameTime.TotalSeconds) % texture.Width;
+            base.Update(gameTime);
+        }
+    }
+}

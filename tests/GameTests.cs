@@ -169,6 +169,45 @@ namespace Tests
         }
 
         [Fact]
+        public void MainMenu_Play_MovesTheCameraAndTheNextMoveStartsThere()
+        {
+            ToMainMenu();
+            Press(Buttons.A);
+            Step(90);
+            Camera camera = game.Components.OfType<Camera>().First();
+
+            camera.MoveCamera(new Vector3(0, 2, -30), 0, 0);
+            Step();
+
+            Assert.True(Vector3.Distance(new Vector3(-5, 1, 0), Matrix.Invert(camera.View).Translation) < 0.1f);
+        }
+
+        [Fact]
+        public void MainMenu_AfterAskingToSignIn_SecondPlayerCanStillLeave()
+        {
+            Guide.IsTrialMode = false;
+            ToMainMenu();
+            Press(Buttons.A);
+            Step(2);
+            MainMenu menu = (MainMenu)Gui.Current;
+            Press(Buttons.A, 1);
+            Assert.Equal(1, menu.AvatarP2.PlayerID);
+
+            Press(Buttons.Y);
+            Press(Buttons.B, 1);
+
+            Assert.Equal(-1, menu.AvatarP2.PlayerID);
+        }
+
+        [Fact]
+        public void SoundManager_LevelMusic_PlaysWhenMusicIsOn()
+        {
+            SaveData.data.musicOn = true;
+            SoundManager.instance.PlayLevelMusic();
+            SoundManager.instance.StopMusic();
+        }
+
+        [Fact]
         public void SelectPlayers_NeedsASideAndAsksForTheFullGameForTwoHumanSides()
         {
             ToSelectPlayers();

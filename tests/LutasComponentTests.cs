@@ -30,6 +30,18 @@ namespace Tests
         }
 
         [Fact]
+        public void NextVector2StaysBetweenMinAndMax()
+        {
+            var rnd = new Random(1);
+            for (int i = 0; i < 100; i++)
+            {
+                Vector2 v = rnd.NextVector2(10, 20, 15, 30);
+                Assert.InRange(v.X, 10, 15);
+                Assert.InRange(v.Y, 20, 30);
+            }
+        }
+
+        [Fact]
         public void SoundManagerHonoursItsSwitchesAndKeepsFifteenSounds()
         {
             LutasTestGame.WriteContent("Beep", "SoundEffectReader", writer =>

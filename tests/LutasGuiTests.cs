@@ -77,6 +77,24 @@ namespace Tests
         }
 
         [Fact]
+        public void DrawScaledTextScalesTheLinesTogether()
+        {
+            var game = new LutasTestGame();
+            var font = game.MakeFont();
+            var spriteBatch = new SpriteBatch(game.GraphicsDevice);
+
+            var drawn = game.DrawnBounds(() =>
+            {
+                spriteBatch.Begin();
+                TextDrawer.DrawScaledText(spriteBatch, font, "ab\na", new Rectangle(10, 10, 100, 50),
+                    TextHorizontalAlignment.Right, TextVerticalAlignment.Bottom, Color.White, 2, true);
+                spriteBatch.End();
+            });
+            // laid out at full size in (94, 40, 16, 20), then doubled about its middle
+            Assert.Equal(new Rectangle(86, 30, 32, 40), drawn);
+        }
+
+        [Fact]
         public void PulseWaitsThenSmoothStepsToCompletion()
         {
             var pulse = new Pulse(0);

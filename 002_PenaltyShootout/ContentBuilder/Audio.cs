@@ -5,21 +5,25 @@ namespace ContentBuilder
 {
     /// <summary>
     /// Writes a silent XACT set in the layouts MonoGame's AudioEngine, WaveBank and SoundBank read:
-    /// one category, one wave bank "sfx" holding a tenth of a second of silent 16 bit PCM, and a
-    /// simple cue playing that wave for every name the game plays or stops.
+    /// one category, and two pairs of banks, "sfx" and "music": each wave bank holds a tenth of a second
+    /// of silent 16 bit PCM, and its sound bank a simple cue playing that wave for every name the game
+    /// plays or stops.
     /// </summary>
     static class Audio
     {
         static readonly string[] Cues = { "music", "menuselect", "MenuSwoosh", "MenuConfirm", "CrowdLoop",
             "crowd_cheering_after_goal_scored", "CrowdGoalMiss", "whistle", "BallKickSoft", "Footballkick", "BallKickHard" };
+        static readonly string[] MusicCues = { "LevelMusic" };
 
         const int Samples = 2205;   // mono 22050 Hz
 
         public static void WriteAll(string contentDir)
         {
             WriteSettings(Path.Combine(contentDir, "PenaltyShootout.xgs"));
-            WriteWaveBank(Path.Combine(contentDir, "sfx.xwb"));
-            WriteSoundBank(Path.Combine(contentDir, "sounds.xsb"));
+            WriteWaveBank(Path.Combine(contentDir, "sfx.xwb"), "sfx");
+            WriteSoundBank(Path.Combine(contentDir, "sounds.xsb"), "sfx", Cues);
+            WriteWaveBank(Path.Combine(contentDir, "music.xwb"), "music");
+            WriteSoundBank(Path.Combine(contentDir, "music.xsb"), "music", MusicCues);
         }
 
         static byte[] Name64(string name)
@@ -49,7 +53,7 @@ namespace ContentBuilder
             }
         }
 
-        static void WriteWaveBank(string path)
+        static void WriteWaveBank(string path, string name)
         {
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
@@ -62,7 +66,7 @@ namespace ContentBuilder
                 w.Write(0); w.Write(0);
                 w.Write(172); w.Write(Samples * 2);
                 // bank data: in memory, one entry; metadata size, name size, alignment, compact format, build time
-                w.Write(0); w.Write(1); w.Write(Name64("sfx"));
+                w.Write(0); w.Write(1); w.Write(Name64(name));
                 w.Write(24); w.Write(0); w.Write(4); w.Write(0); w.Write(0L);
                 // entry: duration, format (PCM, mono, 22050 Hz, block align 2, 16 bit), offset, length, loop start, loop length
                 w.Write(Samples << 4); w.Write(1 << 2 | 22050 << 5 | 2 << 23 | 1 << 31);
@@ -71,27 +75,27 @@ namespace ContentBuilder
             }
         }
 
-        static void WriteSoundBank(string path)
+        static void WriteSoundBank(string path, string waveBank, string[] cues)
         {
-            byte[] names = Encoding.ASCII.GetBytes(string.Join("\0", Cues) + "\0");
+            byte[] names = Encoding.ASCII.GetBytes(string.Join("\0", cues) + "\0");
             int cuesOffset = 138 + names.Length;
-            int soundOffset = cuesOffset + Cues.Length * 5;
+            int soundOffset = cuesOffset + cues.Length * 5;
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
                 w.Write(Encoding.ASCII.GetBytes("SDBK"));
                 w.Write((ushort)46); w.Write((ushort)43); w.Write((ushort)0);   // tool version, format version, crc
                 w.Write(0L); w.Write((byte)1);                                   // last modified, platform
-                w.Write((ushort)Cues.Length); w.Write((ushort)0);                // simple cues, complex cues
-                w.Write((ushort)0); w.Write((ushort)Cues.Length);                // unknown, all cues
+                w.Write((ushort)cues.Length); w.Write((ushort)0);                // simple cues, complex cues
+                w.Write((ushort)0); w.Write((ushort)cues.Length);                // unknown, all cues
                 w.Write((byte)1); w.Write((ushort)1);                            // wave banks, sounds
                 w.Write((ushort)names.Length); w.Write((ushort)0);               // cue name table length, unknown
                 // offsets: simple cues, complex cues, cue names, unknown, variation tables, unknown,
                 // wave bank names, cue name hash table, hash values, sounds
                 w.Write(cuesOffset); w.Write(0); w.Write(138); w.Write(0); w.Write(0);
                 w.Write(0); w.Write(74); w.Write(0); w.Write(0); w.Write(soundOffset);
-                w.Write(Name64("sfx"));
+                w.Write(Name64(waveBank));
                 w.Write(names);
-                foreach (string cue in Cues)
+                foreach (string cue in cues)
                 {
                     w.Write((byte)0); w.Write(soundOffset);
                 }

@@ -68,6 +68,7 @@ namespace PenaltyShootout
 
             // The pitch and the goal: the goal box sits behind the goal line, around the keeper
             physics = new PhysicsSystem();
+            physics.CollisionSystem = new CollisionSystemBrute();
             AddImmovableBox(new Vector3(-50, -1, -100), new Vector3(100, 1, 200));
             goalSkin = AddImmovableBox(new Vector3(-3.66f, 0, -51.5f), new Vector3(7.32f, 2.44f, 2.3f));
 

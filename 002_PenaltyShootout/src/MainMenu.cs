@@ -286,6 +286,10 @@ namespace PenaltyShootout
                     aP2ButtonReleased = true;
                 }
             }
+            else if (Game1.ControllerStates.All(pad => pad.Buttons.Y == ButtonState.Released))
+            {
+                aP2ButtonReleased = true;
+            }
         }
 
         public override void Update(GameTime gameTime)

@@ -1,5 +1,6 @@
 // Stands in for JigLibX.Collision (the JigLibX physics library, not on NuGet): collision skins made of primitives,
-// the collision system that holds them, the callback a skin asks about its collisions, and the material table.
+// the collision system that holds them (the brute-force one), the callback a skin asks about its collisions, and
+// the material table.
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using JigLibX.Geometry;
@@ -99,7 +100,7 @@ namespace JigLibX.Collision
         }
     }
 
-    public class CollisionSystem
+    public abstract class CollisionSystem
     {
         internal List<CollisionSkin> Skins = new List<CollisionSkin>();
 
@@ -142,5 +143,10 @@ namespace JigLibX.Collision
             normal = Vector3.TransformNormal(normal, orient);
             return true;
         }
+    }
+
+    /// <summary>The collision system that checks every pair of skins.</summary>
+    public class CollisionSystemBrute : CollisionSystem
+    {
     }
 }

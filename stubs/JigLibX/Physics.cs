@@ -104,12 +104,12 @@ namespace JigLibX.Physics
 
         internal List<Body> Bodies = new List<Body>();
 
-        public CollisionSystem CollisionSystem { get; private set; }
+        /// <summary>Set by the game before it adds skins: as in JigLibX, a physics system starts without one.</summary>
+        public CollisionSystem CollisionSystem { get; set; }
 
-        /// <summary>Makes a physics system with its own collision system; it becomes the current one.</summary>
+        /// <summary>Makes a physics system; it becomes the current one.</summary>
         public PhysicsSystem()
         {
-            CollisionSystem = new CollisionSystem();
             CurrentPhysicsSystem = this;
         }
 

@@ -299,12 +299,20 @@ namespace TextDrawer
                 }
             }
 
+            // The lines are scaled together about the middle of the block they make (or its top left corner),
+            // so that they keep their spacing and alignment
+            Vector2 topLeft = new Vector2(textToDraw[0].x, textToDraw[0].y), bottomRight = topLeft;
+            for (int i = 0; i < textToDraw.Length; ++i)
+            {
+                Vector2 position = new Vector2(textToDraw[i].x, textToDraw[i].y);
+                topLeft = Vector2.Min(topLeft, position);
+                bottomRight = Vector2.Max(bottomRight, position + textToDraw[i].offset * 2);
+            }
+            Vector2 pivot = drawFromOrigin ? (topLeft + bottomRight) / 2 : topLeft;
+
             for (int i = 0; i < textToDraw.Length; i++)
             {
-                if (!drawFromOrigin)
-                {
-                    textToDraw[i].offset = Vector2.Zero;
-                }
+                textToDraw[i].offset = pivot - new Vector2(textToDraw[i].x, textToDraw[i].y);
                 batch.DrawString(font, textToDraw[i].text,
                     new Vector2((float)(textToDraw[i].x), (float)(textToDraw[i].y)) + textToDraw[i].offset,
                     textToDraw[i].color, 0, textToDraw[i].offset, scale, SpriteEffects.None, 1.0f);

@@ -16,8 +16,8 @@ namespace Lutas
 
         public static Vector2 NextVector2(this Random rnd, float minX, float minY, float maxX, float maxY)
 		{
-			float x = minX + (float)((rnd.NextDouble () * maxX) * 2);
-			float y = minY + (float)((rnd.NextDouble () * maxY) * 2);
+			float x = minX + (float)(rnd.NextDouble () * (maxX - minX));
+			float y = minY + (float)(rnd.NextDouble () * (maxY - minY));
 			return new Vector2(x, y);
 		}
         public static bool Contains(this Rectangle rect, Vector2 vec)

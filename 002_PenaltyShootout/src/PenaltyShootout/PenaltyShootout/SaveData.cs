@@ -141,6 +141,10 @@ namespace PenaltyShootout
             {
                 InternalLoad();
             }
+            else
+            {
+                loading = false;
+            }
         }
 
         private static StorageContainer OpenContainer(StorageDevice storageDevice, string saveGameName)

@@ -43,6 +43,8 @@ namespace PenaltyShootout
             audio = new AudioEngine(@"Content\PenaltyShootout.xgs");
             wavInGame = new WaveBank(audio, @"Content\sfx.xwb");
             sndInGame = new SoundBank(audio, @"Content\sounds.xsb");
+            wavMusic = new WaveBank(audio, @"Content\music.xwb");
+            sndMusic = new SoundBank(audio, @"Content\music.xsb");
         }
 
         ~SoundManager()

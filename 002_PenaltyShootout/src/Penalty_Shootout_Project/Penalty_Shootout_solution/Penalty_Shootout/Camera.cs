@@ -218,7 +218,7 @@ namespace PenaltyShootout
             if (step > 1f)
             {
                 step = 1;
-                cameraFinalTarget = cameraDestPosition;
+                cameraPosition = cameraDestPosition;
                 updownRot = updownRotDest;
                 leftrightRot = leftrightRotDest; 
             }

@@ -225,6 +225,11 @@ namespace PenaltyShootout
 
             GraphicsDevice.Clear(Color.Black);
             fireworks.Draw(gameTime);
+
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
+            background.Draw(spriteBatch);
+            spriteBatch.Draw(fireworks.GetTexture(), GraphicsDevice.Viewport.Bounds, Color.White);
+            spriteBatch.End();
             
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             

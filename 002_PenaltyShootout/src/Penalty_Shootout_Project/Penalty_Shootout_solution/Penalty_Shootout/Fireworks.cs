@@ -332,8 +332,7 @@ namespace Fireworks
             spriteBatch.Draw(tex[curTex], new Rectangle(0, 0, 64, 64), Color.White);
             spriteBatch.End();
             GraphicsDevice.SetRenderTarget(null);   //reset screen to current texture
-            tex[curTex] = renderTarget;
-            tex[curTex].GetData<UInt32>(pix0);
+            renderTarget.GetData<UInt32>(pix0);
         }
 
         /// <summary>

@@ -33,5 +33,14 @@ namespace PenaltyShootout
             offset = (offset + scrollSpeed * (float)gameTime.ElapsedGameTime.TotalSeconds) % texture.Width;
             base.Update(gameTime);
         }
+
+        /// <summary>
+        /// Draws the texture twice side by side, moved left by the offset, so that it covers the screen as it wraps.
+        /// </summary>
+        public void Draw(SpriteBatch spriteBatch)
+        {
+            spriteBatch.Draw(texture, new Vector2(-offset, 0), Color.White);
+            spriteBatch.Draw(texture, new Vector2(texture.Width - offset, 0), Color.White);
+        }
     }
 }

@@ -63,7 +63,7 @@ namespace Tests
             var game = new LutasTestGame();
             var sound = new SoundManagerWP7(game);
             game.Components.Add(sound);
-            sound.AddSoundEffectffect("Beep");
+            sound.AddSoundEffect("Beep");
 
             // Switched off, nothing is looked up: no song or sound of these names was added
             sound.PlayMusic("Theme");

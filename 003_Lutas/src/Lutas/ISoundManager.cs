@@ -3,7 +3,7 @@ namespace Lutas
     public interface ISoundManager
     {
         void AddSong(string file);
-        void AddSoundEffectffect(string file);
+        void AddSoundEffect(string file);
         void PlaySound(string wave);
         bool IsMusicPlaying();
         void PlayMusic(string music);

@@ -27,7 +27,7 @@ namespace Lutas
             dictSongs[file] = Game.Content.Load<Song>(file);
         }
 
-        public void AddSoundEffectffect(string file)
+        public void AddSoundEffect(string file)
         {
             dictSFX[file] = Game.Content.Load<SoundEffect>(file);
         }

@@ -11,7 +11,7 @@ namespace PenaltyShootout
         /// </summary>
         public static bool CheckButtonStarted()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < InputManager.NumControllers; i++)
             {
                 if (Game1.Input[i].ButtonPressed(SimpleInput.KeyAction.A))
                 {

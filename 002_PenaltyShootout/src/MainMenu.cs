@@ -184,7 +184,7 @@ namespace PenaltyShootout
 
         private int CheckPlayer2Start()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < InputManager.NumControllers; i++)
             {
                 if (Game1.PrimaryController != i && Game1.ControllerStates[i].IsConnected)
                 {
@@ -323,7 +323,7 @@ namespace PenaltyShootout
                         }
                         else 
                         {
-                            for (controller = 0; controller < 4; controller++)
+                            for (controller = 0; controller < InputManager.NumControllers; controller++)
                             {
                                 if (Game1.ControllerStates[controller].IsConnected)
                                 {

@@ -13,7 +13,7 @@ namespace Lutas
 
         public FPSCounter(Game game, SpriteFont font) : base(game)
         {
-            DrawOrder = 1000;
+            DrawOrder = ZOrder.FPS;
             spriteFont = font;
         }
 

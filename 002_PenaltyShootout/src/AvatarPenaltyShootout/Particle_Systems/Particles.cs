@@ -21,7 +21,7 @@ namespace PenaltyShootout
             : base(game)
         {
             this.camera = cam;
-            this.DrawOrder = 50;
+            this.DrawOrder = ZOrder.Particles;
             tex = texParticle;
             minLife = minLifeTime;
             maxLife = maxLifeTime;

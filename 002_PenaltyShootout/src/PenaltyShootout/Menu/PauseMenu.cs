@@ -64,7 +64,7 @@ namespace PenaltyShootout
             this.acceleration = new Vector2(0, InitialAccelerationY);
             this.textHeightDifference = height;
             buyMenuCoords = buyMenuPos;
-            DrawOrder = 100;
+            DrawOrder = ZOrder.PauseMenu;
         }
 
         public override void Initialize()

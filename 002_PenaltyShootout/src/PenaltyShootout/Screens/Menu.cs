@@ -108,7 +108,7 @@ namespace PenaltyShootout.Screens
         public Menu(Game game)
             : base(game)
         {
-            DrawOrder = 3;
+            DrawOrder = ZOrder.Menu;
         }
 
         public override void Initialize()

@@ -477,7 +477,7 @@ namespace PenaltyShootout
                     break;
 
                 case State.WaitForButtonPress:
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < InputManager.NumControllers; i++)
                     {
                         if (Game1.Input[i].ButtonPressed(SimpleInput.KeyAction.Continue))
                         {

@@ -45,7 +45,7 @@ namespace Lutas.GUI
 			button = buttonToShow;
 			actions = actionsToPerform;
 			position = pos;
-			DrawOrder = 200;
+			DrawOrder = ZOrder.PulseButton;
 		}
 
 		public override void Initialize()

@@ -18,7 +18,7 @@ namespace Lutas.GUI
 		{
 			createdMouse = true;
 
-			DrawOrder = 70;
+			DrawOrder = ZOrder.HUD;
 		}
 
 		public UIElementManager(Game game, VirtualMouse mouse) : base(game)

@@ -42,20 +42,20 @@ namespace Lutas.Transition
         public FadeInOut(Game game, bool autoFadeUp)
             : base(game)
         {
-            DrawOrder = 1000;
+            DrawOrder = ZOrder.Transition;
             this.autoFadeUp = autoFadeUp;
         }
         public FadeInOut(Game game, bool autoFadeUp, SpriteFont loadingFont)
             : base(game)
         {
-            DrawOrder = 1000;
+            DrawOrder = ZOrder.Transition;
             this.autoFadeUp = autoFadeUp;
             font = loadingFont;
         }
         public FadeInOut(Game game, bool autoFadeUp, SpriteFont loadingFont, Texture2D controls)
             : base(game)
         {
-            DrawOrder = 1000;
+            DrawOrder = ZOrder.Transition;
             this.autoFadeUp = autoFadeUp;
             font = loadingFont;
             this.controls = controls;

@@ -110,7 +110,7 @@ namespace PenaltyShootout
         public Credits(Game game)
             : base(game)
         {
-            DrawOrder = 5;
+            DrawOrder = ZOrder.Credits;
         }
 
 
@@ -195,7 +195,7 @@ namespace PenaltyShootout
             }
 
             //check for user input events
-            for (int i = 0; i < 4; i++ )
+            for (int i = 0; i < InputManager.NumControllers; i++ )
             {
                 PlayerIndex p = (PlayerIndex)i;
                 if (InputManager.Input.GP[i].IsConnected)

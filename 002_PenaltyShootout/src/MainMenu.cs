@@ -147,7 +147,7 @@ namespace PenaltyShootout
 
             for (int i = 0; i < buttons.Length; i++)
             {
-                buttons[i].rect = new Rectangle(ButtonsLeft, ButtonsTop + ButtonsSpacing * i, 300, ButtonsTop);
+                buttons[i].rect = new Rectangle(ButtonsLeft, ButtonsTop + ButtonsSpacing * i, 300, 100);
             }
 
             state = State.Begin;
@@ -485,14 +485,14 @@ namespace PenaltyShootout
                         AvatarP1.DrawAvatar(cam.View);
                         AvatarP2.DrawAvatar(cam.View);
 
-                        spriteBatch.Draw(texButton, new Rectangle(-20, 465, 600, 70), new Color(255, 255, 255, ButtonsLeft));
+                        spriteBatch.Draw(texButton, new Rectangle(-20, 465, 600, 70), new Color(255, 255, 255, 150));
                         TextDrawer.DrawText(spriteBatch, font, p1Name, new Rectangle(0, 475, 560, 50), 
                             TextHorizontalAlignment.Right, TextVerticalAlignment.Center, Color.Navy);
 
                         TextDrawer.DrawText(spriteBatch, font, "vs", new Rectangle(600, 475, 80, 50),
                             TextHorizontalAlignment.Center, TextVerticalAlignment.Center, Color.Navy);
 
-                        spriteBatch.Draw(texButton, new Rectangle(700, 465, 600, 70), new Color(255, 255, 255, ButtonsLeft));
+                        spriteBatch.Draw(texButton, new Rectangle(700, 465, 600, 70), new Color(255, 255, 255, 150));
                         TextDrawer.DrawText(spriteBatch, font, p2Name, new Rectangle(720, 475, 560, 50), 
                             TextHorizontalAlignment.Left, TextVerticalAlignment.Center, Color.Navy);
 

@@ -111,7 +111,7 @@ namespace PenaltyShootout
 
         public override void Update(GameTime gameTime)
         {
-            double update = (double)gameTime.ElapsedGameTime.TotalSeconds * Difficulty;
+            double update = gameTime.ElapsedGameTime.TotalSeconds * Difficulty;
 
             switch (powerbarState)
             {
@@ -170,13 +170,13 @@ namespace PenaltyShootout
             if (powerbarState != PowerBarState.MovingDown)
             {
                 spriteBatch.Draw(texCurrentPower, new Vector2(227, 650 - graphicOffset), 
-                    new Rectangle?(new Rectangle(0, 275-graphicOffset, 30, graphicOffset)),
+                    new Rectangle(0, 275-graphicOffset, 30, graphicOffset),
                     Color.White);
             }
             else
             {
                 spriteBatch.Draw(texCurrentPower, new Vector2(227, 650 - graphicOffset),
-                    new Rectangle?(new Rectangle(0, 275 - graphicOffset, 30, graphicOffset)),
+                    new Rectangle(0, 275 - graphicOffset, 30, graphicOffset),
                     Color.DarkBlue);
             }
 

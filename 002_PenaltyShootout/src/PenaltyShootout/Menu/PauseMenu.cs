@@ -192,9 +192,8 @@ namespace PenaltyShootout
                     for (int i = 0; i < menuItems.Length; i++)
                     {
                         menuItems[i].TimeLeft -= timeMillis;
-                        Vector2 newpos = Vector2.Lerp(menuItems[i].pos, menuItems[i].dest,
+                        menuItems[i].pos = Vector2.Lerp(menuItems[i].pos, menuItems[i].dest,
                                                 (TransitionTime - menuItems[i].TimeLeft)/TransitionTime);
-                        menuItems[i].pos = newpos;
                     }
                     // finished transition
                     if (position.Y > destination.Y - 20f && position.Y < destination.Y + 20f && velocity.Y > 0)
@@ -283,7 +282,7 @@ namespace PenaltyShootout
 
             foreach (MenuItem item in menuItems)
             {
-                spriteBatch.Draw(texMenu, new Rectangle((int)(item.pos.X), (int)(item.pos.Y), (int)(250), (int)(50)), item.texRect, Color.White);
+                spriteBatch.Draw(texMenu, new Rectangle((int)item.pos.X, (int)item.pos.Y, 250, 50), item.texRect, Color.White);
             }
             spriteBatch.Draw(texBall, new Vector2(menuItems[selectedItem].pos.X + 250 - 25, menuItems[selectedItem].pos.Y + 25), null, Color.White, ballRotation,
                 new Vector2(64, 64), .25f, SpriteEffects.None, 0);

@@ -101,10 +101,8 @@ namespace PenaltyShootout.Menu
                     items[curItem].pos = items[curItem].dest;
                     curItem++;
                 }else{
-                    Vector2 newpos = Vector2.Lerp(items[curItem].pos, items[curItem].dest,
+                    items[curItem].pos = Vector2.Lerp(items[curItem].pos, items[curItem].dest,
                         (StartScreen.TransitionTime - items[curItem].TimeLeft) / StartScreen.TransitionTime);
-                    Vector2 delta = newpos - items[curItem].pos;
-                    items[curItem].pos = newpos;
                 }
             }else{
                 game.Components.Add(
@@ -120,7 +118,6 @@ namespace PenaltyShootout.Menu
 
         public override void Update(GameTime gameTime)
         {
-            var elapsedTime = gameTime.ElapsedGameTime.TotalMilliseconds;
             switch (state)
             {
                 case State.Begin:

@@ -32,7 +32,7 @@ namespace PenaltyShootout.Screens
         const int LogoLeft = 150;
         const int LogoWidth = 816;
         const int LogoHeight = 103;
-        const float MaxAngle = (float)MathHelper.Pi / 128f;
+        const float MaxAngle = MathHelper.Pi / 128f;
 
         State state;
 

@@ -85,7 +85,7 @@ namespace PenaltyShootout
             Finished
         }
 
-        double whistleTime = (double)2;
+        double whistleTime = 2.0;
         double ballInPlayTime;
         double nextShotTime;
 
@@ -214,7 +214,6 @@ namespace PenaltyShootout
             {
                 if (players[i].avatar.PlayerID != -1)
                 {
-                    SignedInGamer gamer = Gamer.SignedInGamers[(PlayerIndex)players[i].avatar.PlayerID];
                     players[i].name = "Player";
                     if (players[i].texPic == null)
                         players[i].texPic = texAnon;
@@ -308,14 +307,14 @@ namespace PenaltyShootout
             double dt = gameTime.ElapsedGameTime.TotalSeconds;
 
             // reduce time until whistle gone
-            if (whistleTime > (double)0)
+            if (whistleTime > 0.0)
             {
                 whistleTime -= dt;
                 ball.PhysicsBody.DisableBody();
             }
-            else whistleTime = (double)0;
+            else whistleTime = 0.0;
 
-            if (whistleTime <= (double)0)
+            if (whistleTime <= 0.0)
             {
                 // take call for kick
                 if (players[shooting].avatar.PlayerID != -1)
@@ -335,7 +334,7 @@ namespace PenaltyShootout
                     if (state == State.Idle)
                     {
                         aiShotWaitTime -= dt;
-                        if (aiShotWaitTime <= (double)0)
+                        if (aiShotWaitTime <= 0.0)
                         {
                             Vector2 target = TakeAIShot();
                             Vector3 direction = new Vector3(target.X * 4.0f, 2.0f + target.Y * 3.0f, -15.0f);
@@ -377,7 +376,7 @@ namespace PenaltyShootout
                 if ((state == State.Shooting) || (state == State.Shot))
                 {
                     aiPenaltySaveWaitTimer -= dt;
-                    if (aiPenaltySaveWaitTimer <= (double)0)
+                    if (aiPenaltySaveWaitTimer <= 0.0)
                     {
                         Vector2 target = SaveAI();
                         players[goalkeeper].avatar.Dive(new Vector2(target.X, target.Y));
@@ -550,7 +549,7 @@ namespace PenaltyShootout
                 Game.Components.Add(fade = new FadeInOut(Game, false));
 
             hasDived = false;
-            whistleTime = (double)2;
+            whistleTime = 2.0;
 
             SoundManager.instance.PlaySound("whistle");
 
@@ -661,10 +660,10 @@ namespace PenaltyShootout
                     TextDrawer.DrawText(spriteBatch, scoreboardFont, players[winner].name, new Rectangle(0, 80, ScoreBoardWidth, 90), TextHorizontalAlignment.Right, TextVerticalAlignment.Bottom, scoreboardColor);
                 }
                 displayTimer -= gameTime.ElapsedGameTime.TotalSeconds;
-                if (displayTimer < (double)0)
+                if (displayTimer < 0.0)
                 {
                     show = !show;
-                    displayTimer = (double)0.5;
+                    displayTimer = 0.5;
                 }
                 if (show)
                     TextDrawer.DrawText(spriteBatch, scoreboardFont, "WINS!", new Rectangle(0, 180, ScoreBoardWidth, ScoreBoardHeight), TextHorizontalAlignment.Right, TextVerticalAlignment.Top, scoreboardColor);

@@ -197,7 +197,7 @@ namespace PenaltyShootout
             body.ApplyGravity = true;
             SetMass(5.0f);
             
-            AvatarAnimation anim = GetAnimationPreset((AvatarAnimationPreset)4);
+            GetAnimationPreset((AvatarAnimationPreset)4);
 
             Reset();
 

@@ -197,10 +197,9 @@ namespace PenaltyShootout
             //check for user input events
             for (int i = 0; i < InputManager.NumControllers; i++ )
             {
-                PlayerIndex p = (PlayerIndex)i;
                 if (InputManager.Input.GP[i].IsConnected)
                 {
-                    if (InputManager.Input.GP[i].Buttons.B == ButtonState.Pressed || InputManager.Input.GP[(int)p].Buttons.Back == ButtonState.Pressed)
+                    if (InputManager.Input.GP[i].Buttons.B == ButtonState.Pressed || InputManager.Input.GP[i].Buttons.Back == ButtonState.Pressed)
                     {
                         Game.Components.Add(new FadeInOut(Game, true));
                         state = State.Finished;

@@ -191,7 +191,7 @@ namespace Fireworks
         protected override void LoadContent()
         {
             spriteBatch = new SpriteBatch(GraphicsDevice);
-		    tex = new Texture2D[2];
+		    tex = new Texture2D[numTex];
 		
 		    for (int i=0; i < numTex; i++)
 		    {
@@ -201,7 +201,7 @@ namespace Fireworks
             renderTarget = new RenderTarget2D(GraphicsDevice, (int)m_nAppX, (int)m_nAppY,
                                               false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
 
-            pix0 = new UInt32[(long)pixls];
+            pix0 = new UInt32[pixls];
             for (long i = 0; i < pixls; i++)
             {
                 pix0[i] = Color.Black.PackedValue;
@@ -253,7 +253,7 @@ namespace Fireworks
                     case 1:
 			        // particle is ACTIVE (moving)
 			        // update velocity (gravity)
-			        particle_velocityY[i] += ((double) (rand.NextDouble()/50)); // add a little bit of gravity to the system	
+			        particle_velocityY[i] += rand.NextDouble()/50; // add a little bit of gravity to the system	
 			        // update position
 			        particle_px[i] += particle_velocityX[i];
 			        particle_py[i] += particle_velocityY[i];

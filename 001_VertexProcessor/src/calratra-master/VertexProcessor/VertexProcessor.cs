@@ -37,8 +37,8 @@ namespace VertexProcessor
                         Vector3 v = geometry.Vertices.Positions[i];
                         v = Vector3.Transform(v, xform);
                         vertices.Add(v);
-                        indices.Add(this.i);
-                        this.i++;
+                        indices.Add(nextIndex);
+                        nextIndex++;
                     }
                 }
             }
@@ -47,7 +47,7 @@ namespace VertexProcessor
                 FindVertices(child);
             }
         }
-        int i = 0;
+        int nextIndex = 0;
         List<Vector3> vertices = new List<Vector3>();
         List<int> indices = new List<int>();
     }

@@ -78,8 +78,8 @@ namespace Lutas.GUI
             if (text == "") return;
             if (font == null) return;
 
-            string[] words = TextToLines(text);
-            TextToDraw[] textToDraw = new TextToDraw[words.Length];
+            string[] lines = TextToLines(text);
+            TextToDraw[] textToDraw = new TextToDraw[lines.Length];
 
             // These two sections create an array of lines to draw and
             // work out what their relative positions & offsets should be
@@ -87,24 +87,24 @@ namespace Lutas.GUI
             if (horizontal == TextHorizontalAlignment.Left)
             {
                 // Lines are left-aligned to the dest.X position
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
                     textToDraw[i].x = dest.X;
                     textToDraw[i].y = dest.Y + i * font.LineSpacing;
-                    textToDraw[i].text = words[i];
+                    textToDraw[i].text = lines[i];
                     textToDraw[i].color = color;
-                    textToDraw[i].offset = font.MeasureString(words[i]) / 2.0f;
+                    textToDraw[i].offset = font.MeasureString(lines[i]) / 2.0f;
                 }
             }
             else if (horizontal == TextHorizontalAlignment.Center)
             {
                 // Lines are centered using their middle offset
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
+                    Vector2 size = font.MeasureString(lines[i]);
                     textToDraw[i].x = dest.X + dest.Width / 2 - (int)(size.X / 2.0f);
                     textToDraw[i].y = dest.Y + i * font.LineSpacing;
-                    textToDraw[i].text = words[i];
+                    textToDraw[i].text = lines[i];
                     textToDraw[i].color = color;
                     textToDraw[i].offset = size / 2.0f;
                 }
@@ -112,12 +112,12 @@ namespace Lutas.GUI
             else if (horizontal == TextHorizontalAlignment.Right)
             {
                 // Lines are right-aligned to the dest.Right position
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
+                    Vector2 size = font.MeasureString(lines[i]);
                     textToDraw[i].x = dest.Right - (int)size.X;
                     textToDraw[i].y = dest.Y + i * font.LineSpacing;
-                    textToDraw[i].text = words[i];
+                    textToDraw[i].text = lines[i];
                     textToDraw[i].color = color;
                     textToDraw[i].offset = size / 2.0f;
                 }
@@ -128,20 +128,20 @@ namespace Lutas.GUI
             if (vertical == TextVerticalAlignment.Center)
             {
                 // Text is vertically centered within dest
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
-                    textToDraw[i].y = (dest.Y + dest.Height / 2) - (words.Length * font.LineSpacing / 2) + (i * font.LineSpacing);
-                    textToDraw[i].offset.Y = size.Y / 2; ;
+                    Vector2 size = font.MeasureString(lines[i]);
+                    textToDraw[i].y = (dest.Y + dest.Height / 2) - (lines.Length * font.LineSpacing / 2) + (i * font.LineSpacing);
+                    textToDraw[i].offset.Y = size.Y / 2;
                 }
             }
             else if (vertical == TextVerticalAlignment.Bottom)
             {
                 // Text is bottom aligned to the dest.Bottom position
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
-                    textToDraw[i].y = (dest.Bottom - (words.Length - i) * font.LineSpacing);
+                    Vector2 size = font.MeasureString(lines[i]);
+                    textToDraw[i].y = (dest.Bottom - (lines.Length - i) * font.LineSpacing);
                     textToDraw[i].offset.Y = size.Y / 2;
                 }
             }
@@ -159,8 +159,8 @@ namespace Lutas.GUI
             if (text == "") return;
             if (font == null) return;
 
-            string[] words = TextToLines(text);
-            TextToDraw[] textToDraw = new TextToDraw[words.Length];
+            string[] lines = TextToLines(text);
+            TextToDraw[] textToDraw = new TextToDraw[lines.Length];
 
             // These two sections create an array of lines to draw and
             // work out what their relative positions & offsets should be
@@ -168,24 +168,24 @@ namespace Lutas.GUI
             if (horizontal == TextHorizontalAlignment.Left)
             {
                 // Lines are left-aligned to the dest.X position
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
                     textToDraw[i].x = dest.X;
                     textToDraw[i].y = dest.Y + i * font.LineSpacing;
-                    textToDraw[i].text = words[i];
+                    textToDraw[i].text = lines[i];
                     textToDraw[i].color = color;
-                    textToDraw[i].offset = font.MeasureString(words[i]) / 2.0f;
+                    textToDraw[i].offset = font.MeasureString(lines[i]) / 2.0f;
                 }
             }
             else if (horizontal == TextHorizontalAlignment.Center)
             {
                 // Lines are centered using their middle offset
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
+                    Vector2 size = font.MeasureString(lines[i]);
                     textToDraw[i].x = dest.X + dest.Width / 2 - (int)(size.X / 2.0f);
                     textToDraw[i].y = dest.Y + i * font.LineSpacing;
-                    textToDraw[i].text = words[i];
+                    textToDraw[i].text = lines[i];
                     textToDraw[i].color = color;
                     textToDraw[i].offset = size / 2.0f;
                 }
@@ -193,12 +193,12 @@ namespace Lutas.GUI
             else if (horizontal == TextHorizontalAlignment.Right)
             {
                 // Lines are right-aligned to the dest.Right position
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
+                    Vector2 size = font.MeasureString(lines[i]);
                     textToDraw[i].x = dest.Right - (int)size.X;
                     textToDraw[i].y = dest.Y + i * font.LineSpacing;
-                    textToDraw[i].text = words[i];
+                    textToDraw[i].text = lines[i];
                     textToDraw[i].color = color;
                     textToDraw[i].offset = size / 2.0f;
                 }
@@ -209,20 +209,20 @@ namespace Lutas.GUI
             if (vertical == TextVerticalAlignment.Center)
             {
                 // Text is vertically centered within dest
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
-                    textToDraw[i].y = (dest.Y + dest.Height / 2) - (words.Length * font.LineSpacing / 2) + (i * font.LineSpacing);
+                    Vector2 size = font.MeasureString(lines[i]);
+                    textToDraw[i].y = (dest.Y + dest.Height / 2) - (lines.Length * font.LineSpacing / 2) + (i * font.LineSpacing);
                     textToDraw[i].offset.Y = size.Y / 2;
                 }
             }
             else if (vertical == TextVerticalAlignment.Bottom)
             {
                 // Text is bottom aligned to the dest.Bottom position
-                for (int i = 0; i < words.Length; ++i)
+                for (int i = 0; i < lines.Length; ++i)
                 {
-                    Vector2 size = font.MeasureString(words[i]);
-                    textToDraw[i].y = (dest.Bottom - (words.Length - i) * font.LineSpacing);
+                    Vector2 size = font.MeasureString(lines[i]);
+                    textToDraw[i].y = (dest.Bottom - (lines.Length - i) * font.LineSpacing);
                     textToDraw[i].offset.Y = size.Y / 2;
                 }
             }

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
-using AvatarCustomAnimation = CustomAvatarAnimation;
+using CustomAvatarAnimation;
 using JigLibX.Geometry;
 using Microsoft.Xna.Framework.Input;
 using Tournament;
@@ -15,7 +15,7 @@ namespace PenaltyShootout
 {
     public class Avatar : DrawableGameComponent
     {
-        static AvatarCustomAnimation.CustomAvatarAnimationPlayer[] customAnimations = new AvatarCustomAnimation.CustomAvatarAnimationPlayer[8];
+        static CustomAvatarAnimationPlayer[] customAnimations = new CustomAvatarAnimationPlayer[8];
 
         public bool IsLoaded
         {
@@ -178,8 +178,8 @@ namespace PenaltyShootout
         {
             if (customAnimations[item] == null)
             {
-                AvatarCustomAnimation.CustomAvatarAnimationData animData = content.Load<AvatarCustomAnimation.CustomAvatarAnimationData>(anims[item]);
-                customAnimations[item] = new AvatarCustomAnimation.CustomAvatarAnimationPlayer(animData.Name, animData.Length, animData.Keyframes, animData.ExpressionKeyframes);
+                CustomAvatarAnimationData animData = content.Load<CustomAvatarAnimationData>(anims[item]);
+                customAnimations[item] = new CustomAvatarAnimationPlayer(animData.Name, animData.Length, animData.Keyframes, animData.ExpressionKeyframes);
             }
         }
 
@@ -249,7 +249,7 @@ namespace PenaltyShootout
             }
         }
 
-        static void BonesToWorldSpace(AvatarRenderer renderer, AvatarCustomAnimation.CustomAvatarAnimationPlayer animation, List<Matrix> boneToUpdate)
+        static void BonesToWorldSpace(AvatarRenderer renderer, CustomAvatarAnimationPlayer animation, List<Matrix> boneToUpdate)
         {
             IList<Matrix> bindPose = renderer.BindPose;
             IList<Matrix> boneTransforms = animation.BoneTransforms;

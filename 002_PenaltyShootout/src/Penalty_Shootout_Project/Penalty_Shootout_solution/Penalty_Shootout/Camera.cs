@@ -182,11 +182,11 @@ namespace PenaltyShootout
         private void UpdateViewMatrix()
         {
 
-            float y = MathHelper.SmoothStep(updownRot, updownRotDest, step);
-            float y2 = MathHelper.SmoothStep(leftrightRot, leftrightRotDest, step);
+            float updownRotSm = MathHelper.SmoothStep(updownRot, updownRotDest, step);
+            float leftrightRotSm = MathHelper.SmoothStep(leftrightRot, leftrightRotDest, step);
 
-            cameraRotation = Matrix.CreateRotationX(y) *
-                             Matrix.CreateRotationY(y2);
+            cameraRotation = Matrix.CreateRotationX(updownRotSm) *
+                             Matrix.CreateRotationY(leftrightRotSm);
 
             Vector3 cameraOriginalTarget = new Vector3(0, 0, -1);
             Vector3 cameraOriginalUp = new Vector3(0, 1, 0);

@@ -13,7 +13,7 @@ namespace PenaltyShootout.Menu
 {
     public class SelectPlayers : Lutas.GUI.Screen
     {
-        public const int numControllers = 4;
+        public const int numControllers = Lutas.InputManager.NumControllers;
 
         enum TeamAssignment
         {

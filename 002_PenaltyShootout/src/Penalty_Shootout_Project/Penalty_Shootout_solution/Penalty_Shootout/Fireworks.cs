@@ -329,7 +329,7 @@ namespace Fireworks
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             // Begin the effect.
             fadeEffect.CurrentTechnique.Passes[0].Apply();
-            spriteBatch.Draw(tex[curTex], new Rectangle(0, 0, 64, 64), Color.White);
+            spriteBatch.Draw(tex[curTex], new Rectangle(0, 0, (int)m_nAppX, (int)m_nAppY), Color.White);
             spriteBatch.End();
             GraphicsDevice.SetRenderTarget(null);   //reset screen to current texture
             renderTarget.GetData<UInt32>(pix0);

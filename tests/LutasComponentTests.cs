@@ -21,12 +21,17 @@ namespace Tests
             var game = new LutasTestGame();
             var particles = new Particles(game, new StaticCamera(), game.MakeTexture(4, 4), 0.5f, 0.5f, 10);
             game.Components.Add(particles);
-            particles.AddParticle(new Vector2(20, 20), Vector2.Zero, Vector2.Zero, new GameTime(), 100);
+            for (int i = 0; i < 10; i++)
+                particles.AddParticle(new Vector2(20, 20), Vector2.Zero, Vector2.Zero, new GameTime(), 100);
 
             game.Step(400);
             Assert.Equal(new Rectangle(20, 20, 4, 4), game.DrawnBounds(() => particles.Draw(new GameTime())));
-            game.Step(700);
+            // all ten lived their half second, no more
+            game.Step(150);
             Assert.Equal(Rectangle.Empty, game.DrawnBounds(() => particles.Draw(new GameTime())));
+
+            particles.Dispose();
+            Assert.True(LutasTestGame.Field<SpriteBatch>(particles, "spriteBatch").IsDisposed);
         }
 
         [Fact]
@@ -39,6 +44,19 @@ namespace Tests
                 Assert.InRange(v.X, 10, 15);
                 Assert.InRange(v.Y, 20, 30);
             }
+        }
+
+        [Fact]
+        public void RandomColourReachesFullIntensity()
+        {
+            var rnd = new Random(1);
+            bool full = false;
+            for (int i = 0; i < 3000; i++)
+            {
+                Color c = rnd.RandomColour();
+                full |= c.R == 255 || c.G == 255 || c.B == 255;
+            }
+            Assert.True(full);
         }
 
         [Fact]
@@ -89,6 +107,13 @@ namespace Tests
             game.Components.Add(counter);
 
             for (int ms = 0; ms <= 2000; ms += 20)
+            {
+                counter.Draw(new GameTime(TimeSpan.FromMilliseconds(ms), TimeSpan.FromMilliseconds(20)));
+            }
+            Assert.Equal("50", counter.Shown);
+
+            // The 59th second of a minute counts as any other
+            for (int ms = 58000; ms < 60000; ms += 20)
             {
                 counter.Draw(new GameTime(TimeSpan.FromMilliseconds(ms), TimeSpan.FromMilliseconds(20)));
             }

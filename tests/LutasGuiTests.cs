@@ -48,6 +48,30 @@ namespace Tests
             gui.AddData("Match", "Final");
             Assert.Equal("Final", gui.GetData<string>("Match"));
             Assert.Null(gui.GetData<string>("Cup"));
+
+            gui.Dispose();
+            Assert.True(LutasTestGame.Field<SpriteBatch>(gui, "spriteBatch").IsDisposed);
+        }
+
+        [Fact]
+        public void TransitionsReleaseThePreviousMovesTarget()
+        {
+            var game = new LutasTestGame();
+            var gui = new GUIManager(game, new SimpleInput(game, (PlayerIndex)(-1)));
+            game.Components.Add(gui);
+            gui.Add(new Screen("Title"));
+            gui.Add(new Screen("Menu"));
+
+            foreach (ScreenTransition transition in new ScreenTransition[] { new FadeTransition(game, Color.Black), new SlideTransition(game) })
+            {
+                gui.SetTransition(transition);
+                gui.MoveTo("Menu");
+                var target = LutasTestGame.Field<RenderTarget2D>(transition, "rt");
+                var spriteBatch = LutasTestGame.Field<SpriteBatch>(transition, "spriteBatch");
+                gui.MoveTo("Title");
+                Assert.True(target.IsDisposed);
+                Assert.True(spriteBatch.IsDisposed);
+            }
         }
 
         [Fact]
@@ -108,6 +132,11 @@ namespace Tests
             Assert.False(pulse.Completed);
             pulse.Update(100);
             Assert.True(pulse.Completed);
+
+            // after a reset it steps from its start again
+            pulse.Reset();
+            pulse.Update(150);
+            Assert.Equal(0.5f, pulse.Current, 3);
         }
 
         [Fact]
@@ -151,6 +180,7 @@ namespace Tests
             for (int i = 0; i < 15; i++)
                 game.Step();
             Assert.DoesNotContain(button, game.Components);
+            Assert.True(LutasTestGame.Field<SpriteBatch>(button, "spriteBatch").IsDisposed);
         }
 
         [Fact]
@@ -172,6 +202,7 @@ namespace Tests
             for (int i = 0; i < 100 && game.Components.Contains(fade); i++)
                 game.Step();
             Assert.DoesNotContain(fade, game.Components);
+            Assert.True(LutasTestGame.Field<SpriteBatch>(fade, "spriteBatch").IsDisposed);
         }
     }
 }

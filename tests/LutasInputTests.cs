@@ -1,6 +1,7 @@
 using Lutas;
 using Lutas.GUI;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -47,6 +48,10 @@ namespace Tests
             Assert.False(pad.IsButtonDown(Buttons.LeftThumbstickLeft, 0.3f));
             Assert.True(pad.IsButtonDown(Buttons.A | Buttons.LeftThumbstickRight, 0.3f));
             Assert.False(pad.IsButtonDown(Buttons.B | Buttons.LeftThumbstickRight, 0.3f));
+
+            // every stick and trigger asked for must be past the tolerance
+            Assert.False(pad.IsButtonDown(Buttons.LeftThumbstickRight | Buttons.RightTrigger, 0.3f));
+            Assert.True(new GamePadState(new Vector2(0.5f, 0), Vector2.Zero, 0, 0.5f, Buttons.A).IsButtonDown(Buttons.LeftThumbstickRight | Buttons.RightTrigger, 0.3f));
         }
 
         [Fact]
@@ -74,6 +79,9 @@ namespace Tests
             LutasTestGame.Pointer("mouseup", 20, 20);
             game.Step();
             Assert.False(button.Clicked);
+
+            ui.Dispose();
+            Assert.True(LutasTestGame.Field<SpriteBatch>(ui, "spriteBatch").IsDisposed);
         }
     }
 }

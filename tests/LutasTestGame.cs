@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using Lutas;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -108,6 +109,12 @@ namespace Tests
                 writer.Write((int)stream.Length);
                 File.WriteAllBytes(path, stream.ToArray());
             }
+        }
+
+        // A field that a component keeps to itself, such as the graphics resources it should release
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         // Presses or releases the real pointer's button (xdotool) at a point of the window. SDL reads the pointer

@@ -44,47 +44,47 @@ namespace Lutas
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Left.X <= -perTolerance);
 			}
-			else if ((button & Buttons.LeftThumbstickRight) == Buttons.LeftThumbstickRight)
+			if ((button & Buttons.LeftThumbstickRight) == Buttons.LeftThumbstickRight)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Left.X >= perTolerance);
 			}
-			else if ((button & Buttons.LeftThumbstickDown) == Buttons.LeftThumbstickDown)
+			if ((button & Buttons.LeftThumbstickDown) == Buttons.LeftThumbstickDown)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Left.Y <= -perTolerance);
 			}
-			else if ((button & Buttons.LeftThumbstickUp) == Buttons.LeftThumbstickUp)
+			if ((button & Buttons.LeftThumbstickUp) == Buttons.LeftThumbstickUp)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Left.Y >= perTolerance);
 			}
-			else if ((button & Buttons.RightThumbstickLeft) == Buttons.RightThumbstickLeft)
+			if ((button & Buttons.RightThumbstickLeft) == Buttons.RightThumbstickLeft)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Right.X <= -perTolerance);
 			}
-			else if ((button & Buttons.RightThumbstickRight) == Buttons.RightThumbstickRight)
+			if ((button & Buttons.RightThumbstickRight) == Buttons.RightThumbstickRight)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Right.X >= perTolerance);
 			}
-			else if ((button & Buttons.RightThumbstickDown) == Buttons.RightThumbstickDown)
+			if ((button & Buttons.RightThumbstickDown) == Buttons.RightThumbstickDown)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Right.Y <= -perTolerance);
 			}
-			else if ((button & Buttons.RightThumbstickUp) == Buttons.RightThumbstickUp)
+			if ((button & Buttons.RightThumbstickUp) == Buttons.RightThumbstickUp)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.ThumbSticks.Right.Y >= perTolerance);
 			}
-			else if ((button & Buttons.LeftTrigger) == Buttons.LeftTrigger)
+			if ((button & Buttons.LeftTrigger) == Buttons.LeftTrigger)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.Triggers.Left >= perTolerance);
 			}
-			else if ((button & Buttons.RightTrigger) == Buttons.RightTrigger)
+			if ((button & Buttons.RightTrigger) == Buttons.RightTrigger)
 			{
 				countAll++;
 				countCorrect += Convert.ToInt32(gamePadState.Triggers.Right >= perTolerance);

@@ -31,7 +31,7 @@ namespace Lutas
         public override void Draw(GameTime gameTime)
         {
             fps++;
-            if (lastTime < gameTime.TotalGameTime.Seconds || lastTime >= 59)
+            if (lastTime != gameTime.TotalGameTime.Seconds)
             {
                 displayFPS = fps.ToString();
                 fps = 0;

@@ -7,7 +7,7 @@ namespace Lutas
     {
         public static Color RandomColour(this Random rnd)
         {
-            return new Color(rnd.Next(0, 255), rnd.Next(0, 255), rnd.Next(0, 255));
+            return new Color(rnd.Next(0, 256), rnd.Next(0, 256), rnd.Next(0, 256));
         }
     }
 }

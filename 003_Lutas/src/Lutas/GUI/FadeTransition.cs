@@ -31,6 +31,12 @@ namespace Lutas.GUI
 
 		public override void Start()
 		{
+			if (rt != null)
+			{
+				rt.Dispose();
+				spriteBatch.Dispose();
+				overlay.Dispose();
+			}
 			rt = new RenderTarget2D(game.GraphicsDevice, game.GraphicsDevice.PresentationParameters.BackBufferWidth, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
 			spriteBatch = new SpriteBatch(game.GraphicsDevice);
 			overlay = new Texture2D(game.GraphicsDevice, 8, 8);

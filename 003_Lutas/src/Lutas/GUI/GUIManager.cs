@@ -75,6 +75,8 @@ namespace Lutas.GUI
             dictScreens.Clear();
             previousScreens.Clear();
             nextScreens.Clear();
+            content.Unload();
+            spriteBatch.Dispose();
 
             base.Dispose(disposing);
         }

@@ -32,6 +32,11 @@ namespace Lutas.GUI
 
         public override void Start()
         {
+            if (rt != null)
+            {
+                rt.Dispose();
+                spriteBatch.Dispose();
+            }
             rt = new RenderTarget2D(game.GraphicsDevice, game.GraphicsDevice.PresentationParameters.BackBufferWidth, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
             
             spriteBatch = new SpriteBatch(game.GraphicsDevice);

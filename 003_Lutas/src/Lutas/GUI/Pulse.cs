@@ -61,6 +61,7 @@ namespace Lutas.GUI
         public void Reset()
         {
             Current = Start;
+            prevLocation = Start;
             curAction = -1;
             curActionTimeLeft = 0;
         }

@@ -85,6 +85,12 @@ namespace Lutas.GUI
 			base.Initialize();
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			spriteBatch.Dispose();
+			base.Dispose(disposing);
+		}
+
 		private double GetWaitTime(Actions action)
 		{
 			switch (action)

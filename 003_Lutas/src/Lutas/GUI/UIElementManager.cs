@@ -41,6 +41,7 @@ namespace Lutas.GUI
 				Game.Components.Remove(Mouse);
 				Mouse.Dispose();
 			}
+			spriteBatch.Dispose();
 
 			base.Dispose(disposing);
 		}

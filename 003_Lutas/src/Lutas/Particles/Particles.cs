@@ -93,7 +93,7 @@ namespace Lutas
                 p.velocity = velocity;
                 p.acceleration = acceleration;
                 p.stopPos = stopPos;
-                p.lifeTime = p.startLifeTime = minLife + (float)random.NextDouble() * maxLife;
+                p.lifeTime = p.startLifeTime = minLife + (float)random.NextDouble() * (maxLife - minLife);
                 p.rotationVelocity = ((float)random.NextDouble()) * MathHelper.PiOver2 - MathHelper.PiOver4;
                 p.alive = true;
 
@@ -136,6 +136,7 @@ namespace Lutas
         {
             activeParticles.Clear();
             freeParticles.Clear();
+            spriteBatch.Dispose();
             base.Dispose(disposing);
         }
 

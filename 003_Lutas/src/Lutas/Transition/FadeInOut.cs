@@ -109,7 +109,11 @@ namespace Lutas.Transition
         protected override void Dispose(bool disposing)
         {
             if (overlay != null)
+            {
                 overlay.Dispose();
+                spriteBatch.Dispose();
+                content.Unload();
+            }
 
             base.Dispose(disposing);
         }

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Lutas;
 using Lutas.GUI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using PenaltyShootout;
 using PenaltyShootout.Menu;
@@ -134,6 +136,27 @@ namespace Tests
 
             Assert.False(SaveData.data.soundOn);
             Assert.True(SaveData.data.musicOn);
+
+            // A cut-short options file, then a container that can't be opened: loading ends, with its message
+            string container = Path.Combine(AppContext.BaseDirectory, "Storage", "PenaltyShootout");
+            string options = Path.Combine(container, "options.sav");
+            File.WriteAllBytes(options, new byte[] { 1, 0 });
+            SaveData.Load();
+            Assert.False(SaveData.IsLoading);
+            File.Delete(options);
+            Directory.Move(container, container + ".kept");
+            try
+            {
+                File.WriteAllText(container, "");
+                SaveData.Load();
+                Assert.False(SaveData.IsLoading);
+                Assert.Empty(game.Components.OfType<GameMessageBox>());
+            }
+            finally
+            {
+                File.Delete(container);
+                Directory.Move(container + ".kept", container);
+            }
         }
 
         [Fact]
@@ -200,6 +223,35 @@ namespace Tests
         }
 
         [Fact]
+        public void SoundManager_StopSound_StopsThePlayingSound_AndNothingPlaysWhenDisabled()
+        {
+            object audio = typeof(SoundManager).GetField("audio", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SoundManager.instance);
+            var cues = (List<Microsoft.Xna.Framework.Audio.Cue>)audio.GetType().GetField("ActiveCues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(audio);
+            Func<int> crowds = () => cues.Count(c => c.Name == "CrowdLoop" && c.IsPlaying);
+            int before = crowds();
+
+            SoundManager.instance.PlaySound("CrowdLoop");
+            Assert.Equal(before + 1, crowds());
+            SoundManager.instance.StopSound("CrowdLoop");
+            Assert.Equal(before, crowds());
+
+            SoundManager.instance.Enabled = false;
+            SoundManager.instance.PlaySound("CrowdLoop");
+            SoundManager.instance.Enabled = true;
+            Assert.Equal(before, crowds());
+        }
+
+        [Fact]
+        public void MainMenu_RandomNames_CanBeAnyOfTheList()
+        {
+            MethodInfo name = typeof(MainMenu).GetMethod("GetRandomName", BindingFlags.NonPublic | BindingFlags.Static);
+            var names = new HashSet<string>();
+            for (int i = 0; i < 1000; i++)
+                names.Add((string)name.Invoke(null, new object[] { AvatarBodyType.Male }));
+            Assert.Contains("Fred", names);
+        }
+
+        [Fact]
         public void SoundManager_LevelMusic_PlaysWhenMusicIsOn()
         {
             SaveData.data.musicOn = true;
@@ -235,6 +287,14 @@ namespace Tests
             ToMatch();
             Assert.Equal("LoadingScreen", Gui.Current.Name);
 
+            Assert.Equal(1.1f, game.Components.OfType<Ball>().Single().PhysicsBody.Mass, 3);
+            Assert.Equal(5f, LutasTestGame.Field<JigLibX.Physics.Body>(game.Components.OfType<Avatar>().First(), "body").Mass, 3);
+            MethodInfo aiShot = typeof(Match).GetMethod("TakeAIShot", BindingFlags.NonPublic | BindingFlags.Instance);
+            float right = -1;
+            for (int i = 0; i < 200; i++)
+                right = Math.Max(right, ((Vector2)aiShot.Invoke(Match, null)).X);
+            Assert.True(right > 0.75f);
+
             Kick(0, OnTarget);
             StepUntil(() => game.Components.OfType<ShowText>().Any());
             StepUntil(() => Billboard.Frame.Name.Contains("Goal"));
@@ -261,9 +321,12 @@ namespace Tests
             Assert.Equal(0, Match.Winner);
 
             StepUntil(() => game.Components.OfType<PulseButton>().Any());
+            Match ended = Match;
             Press(Buttons.A);
             Assert.Null(Match);
             Assert.Equal("MainMenu", Gui.Current.Name);
+            Assert.True(LutasTestGame.Field<Texture2D>(ended, "texGoal").IsDisposed);
+            Assert.True(LutasTestGame.Field<RenderTarget2D>(ended, "renderTarget").IsDisposed);
         }
 
         [Fact]
@@ -274,6 +337,7 @@ namespace Tests
             for (int shot = 0; shot < 3; shot++)
                 Kick(0, OnTarget);
             StepUntil(() => game.Components.OfType<GameMessageBox>().Any());
+            GameMessageBox box = game.Components.OfType<GameMessageBox>().Single();
             bool exiting = false;
             game.Exiting += (sender, args) => exiting = true;
 
@@ -287,6 +351,7 @@ namespace Tests
             Assert.False(exiting);
             Assert.Null(Match);
             Assert.Equal("MainMenu", Gui.Current.Name);
+            Assert.True(LutasTestGame.Field<SpriteBatch>(box, "spriteBatch").IsDisposed);
         }
 
         [Fact]
@@ -304,6 +369,7 @@ namespace Tests
             Press(Buttons.A);
             Assert.Empty(game.Components.OfType<PauseMenu>());
             Assert.False(Match.HideAll);
+            Assert.True(LutasTestGame.Field<Texture2D>(pause, "texOverlay").IsDisposed);
         }
     }
 }

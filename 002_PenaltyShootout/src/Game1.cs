@@ -127,6 +127,7 @@ namespace PenaltyShootout
                 if (pauseMenu.CurrentState == PauseMenu.State.Finished)
                 {
                     Components.Remove(pauseMenu);
+                    pauseMenu.Dispose();
                     pauseMenu = null;
                     match.HideAll = false;
                 }

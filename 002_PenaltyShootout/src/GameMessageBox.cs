@@ -57,6 +57,18 @@ namespace PenaltyShootout
         public void FinishDisplaying()
         {
             Game.Components.Remove(this);
+            Dispose();
+        }
+
+        protected override void UnloadContent()
+        {
+            // A box finished before the game has loaded (the save data's at start-up) never loaded its content
+            if (spriteBatch != null)
+            {
+                spriteBatch.Dispose();
+                texOverlay.Dispose();
+            }
+            base.UnloadContent();
         }
 
         public override void Update(GameTime gameTime)

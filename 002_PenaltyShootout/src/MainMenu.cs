@@ -102,7 +102,7 @@ namespace PenaltyShootout
             Random rnd = new Random();
             if (type == AvatarBodyType.Male)
             {
-                int random = rnd.Next(0, MaleNames.Length - 1);
+                int random = rnd.Next(0, MaleNames.Length);
 
                 if (random == lastPicked)
                 {
@@ -117,7 +117,7 @@ namespace PenaltyShootout
             }
             else
             {
-                int random = rnd.Next(0, FemaleNames.Length - 1);
+                int random = rnd.Next(0, FemaleNames.Length);
 
                 if (random == lastPicked)
                 {

@@ -73,7 +73,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
     }
 
-    public class AvatarRenderer
+    public class AvatarRenderer : IDisposable
     {
         public const int BoneCount = 71;
 
@@ -125,6 +125,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         public Vector3 LightDirection { get; set; }
 
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
+        {
+        }
+
+        // It holds nothing to release
+        public void Dispose()
         {
         }
     }

@@ -31,7 +31,6 @@ namespace TextDrawer
             foreach (string word in words)
             {
                 tempWidth = 0;
-                prevWidth = 0;
                 try
                 {
                     tempWidth = font.MeasureString(l + word).X;
@@ -54,6 +53,7 @@ namespace TextDrawer
                     }
                     s = s + l + "\n";
                     l = word + " ";
+                    prevWidth = 0;
                 }
             }
 

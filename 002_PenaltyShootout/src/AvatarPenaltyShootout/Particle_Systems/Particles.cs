@@ -41,7 +41,7 @@ namespace PenaltyShootout
             particle.velocity = velocity;
             particle.acceleration = acceleration;
             particle.stopPos = stopPos;
-            particle.startLifeTime = particle.lifeTime = minLife + (float)random.NextDouble() * maxLife;
+            particle.startLifeTime = particle.lifeTime = minLife + (float)random.NextDouble() * (maxLife - minLife);
             particles.Add(particle);
         }
 

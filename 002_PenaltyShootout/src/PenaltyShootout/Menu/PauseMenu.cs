@@ -129,6 +129,7 @@ namespace PenaltyShootout
             {
                 Game.Components.Remove(buyButton);
             }
+            texOverlay.Dispose();
             base.Dispose(disposing);
         }
 

@@ -168,9 +168,9 @@ namespace PenaltyShootout
                         "loading - please wait", false, false));
             }
 
-            using(StorageContainer container = OpenContainer(storage, "PenaltyShootout"))
+            try
             {
-                try
+                using(StorageContainer container = OpenContainer(storage, "PenaltyShootout"))
                 {
                     string filename = OptionsSave;
                     if (container.FileExists(filename))
@@ -196,9 +196,12 @@ namespace PenaltyShootout
                     loading = false;
                     loaded = true;
                 }
-                catch (Exception)
-                {
-                }
+            }
+            catch (Exception)
+            {
+                // A container or options file that can't be read leaves the options as they are, as no file does
+                loading = false;
+                loaded = true;
             }
 
             if (Game.Components.Contains(saveDataInfobox))

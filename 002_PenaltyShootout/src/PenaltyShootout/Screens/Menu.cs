@@ -165,6 +165,8 @@ namespace PenaltyShootout.Screens
             Game.Components.Remove(particleLB);
             Game.Components.Remove(particleRB);
             Game.Components.Remove(mainMenu);
+            content.Unload();
+            spriteBatch.Dispose();
 
             base.Dispose(disposing);
         }
@@ -515,6 +517,7 @@ namespace PenaltyShootout.Screens
                         spriteBatch.Draw(texBackground, Vector2.Zero, Color.White);
 
                         spriteBatch.Draw(texFade, Vector2.Zero, new Rectangle(0, 0, 1280, 720), alphaColour);
+                        spriteBatch.Draw(texLogo, new Vector2(logoPos.X + 270f, logoPos.Y + 57f + angle), null, Color.White, angle, new Vector2(270f, 57f), 1.0f + Math.Abs(angle), SpriteEffects.None, 1.0f);
                     }
                     break;
 

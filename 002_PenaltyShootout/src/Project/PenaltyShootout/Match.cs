@@ -274,7 +274,7 @@ namespace PenaltyShootout
         {
             Vector2 returnValue = new Vector2();
 
-            float xTarget = rnd.Next(-2, 2) * 0.5f;
+            float xTarget = rnd.Next(-2, 3) * 0.5f;
             float yTarget = rnd.Next(0, 3) * 0.5f;
             returnValue.X = xTarget + (float)(((rnd.NextDouble() - 0.5)) * 0.3);
             returnValue.Y = yTarget + (float)(((rnd.NextDouble() - 0.5)) * 0.3);
@@ -287,6 +287,9 @@ namespace PenaltyShootout
             SoundManager.instance.StopSound("CrowdLoop");
 
             Game.Components.Remove(shotPower);
+            content.Unload();
+            renderTarget.Dispose();
+            spriteBatch.Dispose();
             base.UnloadContent();
         }
         

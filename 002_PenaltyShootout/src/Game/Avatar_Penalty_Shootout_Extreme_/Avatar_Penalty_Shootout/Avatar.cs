@@ -214,12 +214,18 @@ namespace PenaltyShootout
 
         }
 
+        protected override void UnloadContent()
+        {
+            content.Unload();
+            base.UnloadContent();
+        }
+
         protected Vector3 SetMass(float mass)
         {
             JigLibX.Geometry.PrimitiveProperties primitiveProperties =
                new JigLibX.Geometry.PrimitiveProperties(
                JigLibX.Geometry.PrimitiveProperties.MassDistributionEnum.Solid,
-               JigLibX.Geometry.PrimitiveProperties.MassTypeEnum.Density, mass);
+               JigLibX.Geometry.PrimitiveProperties.MassTypeEnum.Mass, mass);
 
             float m;
             Vector3 com;
@@ -267,12 +273,15 @@ namespace PenaltyShootout
 
         AvatarAnimation GetAnimationPreset(AvatarAnimationPreset val)
         {
-            if (!dictAnims.ContainsKey(val))
+            lock (dictAnims)
             {
-                dictAnims[val] = new AvatarAnimation(val);
+                if (!dictAnims.ContainsKey(val))
+                {
+                    dictAnims[val] = new AvatarAnimation(val);
+                }
+                dictAnims[val].CurrentPosition = TimeSpan.Zero;
+                return dictAnims[val];
             }
-            dictAnims[val].CurrentPosition = TimeSpan.Zero;
-            return dictAnims[val];
         }
 
         public AvatarBodyType ReloadAvatar(int index)
@@ -280,6 +289,8 @@ namespace PenaltyShootout
             if (index == -1 || Gamer.SignedInGamers[(PlayerIndex)index] == null)
             {
                 description = AvatarDescription.CreateRandom();
+                if (renderer != null)
+                    renderer.Dispose();
                 renderer = new AvatarRenderer(description);
                 playerIndex = index;
                 animation = GetAnimationPreset(preset);
@@ -319,7 +330,10 @@ namespace PenaltyShootout
                             new AsyncCallback(LoadGamerAvatar), null);
                     animation = GetAnimationPreset(preset);
                 }
-                catch { }
+                catch
+                {
+                    renderer = new AvatarRenderer(AvatarDescription.CreateRandom(), true);
+                }
             }
 
             if (renderer != null && renderer.State == AvatarRendererState.Unavailable)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework;
@@ -17,6 +18,7 @@ namespace PenaltyShootout
 
         Cue menuMusic;
         Cue curMusic;
+        Dictionary<string, Cue> playedCues = new Dictionary<string, Cue>();
 
         bool enabled;
       
@@ -53,12 +55,17 @@ namespace PenaltyShootout
 
         public void PlaySound(string wave)
         {
-            sndInGame.PlayCue(wave);
+            if (enabled)
+            {
+                Cue cue = sndInGame.GetCue(wave);
+                cue.Play();
+                playedCues[wave] = cue;
+            }
         }
         public void StopSound(string wave)
         {
-            Cue cue = sndInGame.GetCue(wave);
-            if (cue != null)
+            Cue cue;
+            if (playedCues.TryGetValue(wave, out cue))
             {
                 cue.Stop(AudioStopOptions.AsAuthored);
             }

@@ -211,7 +211,7 @@ namespace PenaltyShootout
         {
             PrimitiveProperties primitiveProperties = new PrimitiveProperties(
                 PrimitiveProperties.MassDistributionEnum.Solid,
-                PrimitiveProperties.MassTypeEnum.Density,
+                PrimitiveProperties.MassTypeEnum.Mass,
                 mass);
 
             float junk;
